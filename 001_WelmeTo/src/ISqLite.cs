@@ -1,0 +1,13 @@
+using SQLite.Net;
+
+namespace WelmeTo
+{
+    public interface ISqLite
+    {
+        /// <summary>
+        /// Returns a connection for the named database file. Its location depends on the
+        /// implementation.
+        /// </summary>
+        SQLiteConnection GetConnection(string filename);
+    }
+}

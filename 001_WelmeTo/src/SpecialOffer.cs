@@ -1,0 +1,75 @@
+namespace WelmeTo
+{
+    public class SpecialOffer
+    {
+        private int _offerId;
+        private System.Uri _path;
+        private string _title;
+        public SpecialOffer(int id, string p, string t)
+        {
+            OfferId = id;
+            // p is appended as it is, so it is expected without a leading slash.
+            Path = new System.Uri("http://203.0.113.10/"+p);
+            Title = t;
+        }
+        /// <summary>
+        /// ProductId and Price are not set by the constructor; whoever creates the offer fills them
+        /// separately.
+        /// </summary>
+        public int ProductId { get; set; }
+        public decimal Price { get; set; }
+        /// <summary>
+        /// id выгодного предложения
+        /// </summary>
+        public int OfferId
+        {
+            get
+            {
+                return _offerId;
+            }
+            set
+            {
+                if (value != _offerId)
+                {
+                    _offerId = value;
+                }
+            }
+        }
+
+       
+        /// <summary>
+        /// Путь к фотографии
+        /// </summary>
+        public System.Uri Path
+        {
+            get
+            {
+                return _path;
+            }
+            set
+            {
+                if (value != _path)
+                {
+                    _path = value;
+                }
+            }
+        }
+        /// <summary>
+        /// Заголовок выгодного предложения
+        /// </summary>
+        public string Title
+        {
+            get
+            {
+                return _title;
+            }
+            set
+            {
+                if (value != _title)
+                {
+                    _title = value;
+                }
+            }
+        }
+    }
+}
