@@ -1,10 +1,7 @@
 using System;
 using Xamarin.Forms;
 using WelmeTo.Pages;
-using WelmeTo.Pages.Entry;
-using WelmeTo.Models;
 using WelmeTo.Main;
-using WelmeTo.Tools.Recognizer;
 using Xamarin.Forms.Xaml;
 
 namespace WelmeTo

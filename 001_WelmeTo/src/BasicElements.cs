@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using XLabs;
 using XLabs.Forms.Controls;
-using XLabs.Forms.Extensions;
 using WelmeTo.Main;
 using WelmeTo.Pages.GeneralPages;
 using WelmeTo.Pages;

@@ -2,7 +2,6 @@ using System;
 using WelmeTo.Pages;
 using Xamarin.Forms;
 using XLabs.Forms.Controls;
-using ActionBar = WelmeTo.ViewsForView.ActionBar;
 
 namespace WelmeTo
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace WelmeTo
 {
@@ -137,14 +137,14 @@ namespace WelmeTo
     /// Local profile row. Readers take FirstOrDefault, so only the first row counts as the current
     /// user.
     /// </summary>
-    [SQLite.Net.Attributes.Table("User")]
+    [SQLite.Table("User")]
     public class User
     {
         /// <summary>
         /// Stored in column "_id". With auto-increment, 0 marks a row that SaveItem will insert.
         /// </summary>
-        [SQLite.Net.Attributes.Column("_id")]
-        [SQLite.Net.Attributes.PrimaryKey, SQLite.Net.Attributes.AutoIncrement]
+        [SQLite.Column("_id")]
+        [SQLite.PrimaryKey, SQLite.AutoIncrement]
         public int Id { get; set; }
         public string Name { get; set; }
         public string FamaliName { get; set; }
@@ -221,11 +221,11 @@ namespace WelmeTo
     /// Local record of a figure photo and its mark. PhotoId holds the server photo id used for
     /// ordering and for DeleteItemForServerId.
     /// </summary>
-    [SQLite.Net.Attributes.Table("FigureBD")]
+    [SQLite.Table("FigureBD")]
     public class FigureBd
     {
-        [SQLite.Net.Attributes.PrimaryKey, SQLite.Net.Attributes.AutoIncrement]
-        [SQLite.Net.Attributes.Column("_id")]
+        [SQLite.PrimaryKey, SQLite.AutoIncrement]
+        [SQLite.Column("_id")]
         public int Id { get; set; }
         public string ImagePath { get; set; }
         public string ImageSource { get; set; }
@@ -237,11 +237,11 @@ namespace WelmeTo
      /// <summary>
      /// Local copy of a favourite. Lookups go by ServerId, not by Id.
      /// </summary>
-     [SQLite.Net.Attributes.Table("FavoriteProduct")]
+     [SQLite.Table("FavoriteProduct")]
     public class FavoriteProduct
     {
-        [SQLite.Net.Attributes.PrimaryKey, SQLite.Net.Attributes.AutoIncrement]
-        [SQLite.Net.Attributes.Column("_id")]
+        [SQLite.PrimaryKey, SQLite.AutoIncrement]
+        [SQLite.Column("_id")]
         public int Id { get; set; }
         public int ServerId { get; set; }
         public string ImageSourceUrl { get; set; }

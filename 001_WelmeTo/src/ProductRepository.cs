@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
-using SQLite.Net;
+using SQLite;
 using Xamarin.Forms;
 
 namespace WelmeTo

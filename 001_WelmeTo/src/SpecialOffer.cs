@@ -9,7 +9,7 @@ namespace WelmeTo
         {
             OfferId = id;
             // p is appended as it is, so it is expected without a leading slash.
-            Path = new System.Uri("http://203.0.113.10/"+p);
+            Path = new System.Uri(SettingProject.ServerAddress+p);
             Title = t;
         }
         /// <summary>

@@ -1,4 +1,4 @@
-using SQLite.Net;
+using SQLite;
 using Xamarin.Forms;
 
 namespace WelmeTo

@@ -358,12 +358,12 @@ namespace WelmeTo
         }
 
         /// <summary>
-        /// Server paths are relative; for example "img/a.jpg" becomes the fixed host followed by
+        /// Server paths are relative; for example "img/a.jpg" becomes the server address followed by
         /// "img/a.jpg". No slash is trimmed, so a leading slash yields a double slash.
         /// </summary>
         private string CreatePhotoPaht(string pathFromServer)
         {
-            return "http://203.0.113.10/" + pathFromServer;
+            return SettingProject.ServerAddress + pathFromServer;
         }
 
         public string GetAdvice()

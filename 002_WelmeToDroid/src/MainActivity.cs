@@ -16,7 +16,7 @@ namespace WelmeTo.Droid
     /// Handling orientation and screen size changes here keeps the activity from being recreated on
     /// rotation.
     /// </summary>
-    [Activity(Label = "WelmeTo", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize, ScreenOrientation = ScreenOrientation.SensorPortrait)]
+    [Activity(Label = "WelmeTo", MainLauncher = true, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize, ScreenOrientation = ScreenOrientation.SensorPortrait)]
     public class MainActivity : FormsApplicationActivity
     {
         protected override void OnCreate(Bundle bundle)

@@ -2,6 +2,8 @@ using System;
 using System.Threading.Tasks;
 using ZXing.Mobile;
 
+[assembly: Xamarin.Forms.Dependency(typeof(WelmeTo.Droid.QrCodeScanningService))]
+
 namespace WelmeTo.Droid
 {
     public class QrCodeScanningService : IQrCodeScanningService

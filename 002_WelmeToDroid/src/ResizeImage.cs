@@ -1,6 +1,8 @@
 using Android.Graphics;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(WelmeTo.Droid.ResizeImage))]
+
 namespace WelmeTo.Droid
 {
     public class ResizeImage : IResizeImage

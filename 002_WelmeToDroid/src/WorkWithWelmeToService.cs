@@ -1,6 +1,8 @@
 using System;
 using WelmeTo.Droid.WelmeToService;
 
+[assembly: Xamarin.Forms.Dependency(typeof(WelmeTo.Droid.WorkWithWelmeToService))]
+
 namespace WelmeTo.Droid
 {
     /// <summary>

@@ -23,4 +23,11 @@ namespace WelmeTo.Annotations
     public sealed class ItemCanBeNullAttribute : Attribute
     {
     }
+    /// <summary>
+    /// Marks the method that raises PropertyChanged for the property named by its argument.
+    /// </summary>
+    [AttributeUsage (AttributeTargets.Method)]
+    public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute
+    {
+    }
 }

@@ -24,8 +24,8 @@ namespace WelmeTo.DesignFiles
             // whenever NeedToDelete flips.
             PropertyChanged += BottomBar_PropertyChanged;
 
-            // Until NeedToDelete first changes, this tap is the only action and the layout has no
-            // children.
+            // Until NeedToDelete first changes, this tap is the only action and the layout shows
+            // the camera image from the XAML.
             MainStackLayout.GestureRecognizers.Add(new TapGestureRecognizer
             {
                 //Если кнопка "удалить фигуру" не активна - делаем снимок

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using WelmeTo.Editor.HTMLEditor;
 using WelmeTo.Pages.GeneralPages;
 using System;
 using System.Linq;

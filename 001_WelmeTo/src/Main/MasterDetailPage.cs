@@ -22,6 +22,7 @@ namespace WelmeTo.Main
                 // Registers itself globally, so creating a second instance redirects all
                 // ApplicationSetting navigation to it.
                 ApplicationSetting.MainPage = this;
+                SettingProject.PMain = this;
             }
 
             public async void GoToPage(Page page)

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using WelmeTo.Main;
 using WelmeTo.ViewModels;
-using SQLite_Helper_SampleApp;
 using Toasts.Forms.Plugin.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -184,7 +183,7 @@ namespace WelmeTo.Pages
                             {
                                 ApplicationSetting.GoToPage(new SelectedFotoPage(
                                     App.FigureRepository.Figures.FirstOrDefault(t => t.PhotoId == item.ServerId).ImageSource,item.ImageUri,string.Empty,
-                                    item.ServerId));
+                                    item.ServerId, item.Mark, true));
                             }
                             else
                             {

@@ -146,7 +146,7 @@ namespace WelmeTo.Pages
                         if (!string.IsNullOrEmpty(UserInformation.UserGuid))
                         {
                             UserInformation.Sotial.UserTypeAuth = "Phone";
-                            var user = new WelmeTo.DesignFiles.User
+                            var user = new User
                             {
                                 Guid = UserInformation.UserGuid,
                                 Name = UserInformation.Name,

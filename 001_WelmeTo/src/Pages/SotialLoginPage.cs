@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using WelmeTo.DesignFiles;
-using WelmeTo.Enums;
 using WelmeTo.Pages.GeneralPages;
 using Newtonsoft.Json;
 using Xamarin.Forms;

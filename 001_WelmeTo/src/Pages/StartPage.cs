@@ -1,9 +1,7 @@
 using System;
 using System.Threading.Tasks;
-using WelmeTo.Enums;
 using WelmeTo.Main;
 using WelmeTo.Pages.GeneralPages;
-using SettingProject;
 using XLabs.Ioc;
 using Xamarin.Forms;
 
@@ -79,7 +77,7 @@ namespace WelmeTo.Pages
                 _advice.SizeChanged += (sender, e) => relativeLabel.ForceLayout();
                 _adviceText = new AdviceLabel
                 {
-                    TextColor = Enums.MyColor.GrayToLabel,
+                    TextColor = MyColor.GrayToLabel,
                     Text = SettingProject.Service.GetAdvice()
                 };
                 _adviceText.SizeChanged += (sender, e) => relativeLabel.ForceLayout();
@@ -93,9 +91,9 @@ namespace WelmeTo.Pages
                 // The tip sits 55 units above the percentage label and is inset by four default
                 // paddings on each side.
                 Rl.Children.Add(relativeLabel
-                    , Constraint.RelativeToParent(parent => parent.X + Enums.Design.DefPadding * 4)
+                    , Constraint.RelativeToParent(parent => parent.X + Design.DefPadding * 4)
                     , Constraint.RelativeToView(_pircient, (parent, v) => v.Y - 55)
-                    , Constraint.RelativeToParent(parent => parent.Width - 8 * Enums.Design.DefPadding));
+                    , Constraint.RelativeToParent(parent => parent.Width - 8 * Design.DefPadding));
 
             }
             Content = Rl;

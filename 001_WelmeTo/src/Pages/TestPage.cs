@@ -1,13 +1,8 @@
 using System;
 using WelmeTo.DesignFiles;
 using WelmeTo.Pages.GeneralPages;
-using SettingProject;
 using Xamarin.Forms;
 using WelmeTo.Main;
-using WelmeTo.Pages.InfoTabbedPage;
-using PraticalForms.DesignFiles;
-using Xamarin.Forms.Configuration;
-using WelmeTo.DesignFiles.Figure;
 
 namespace WelmeTo.Pages
 {

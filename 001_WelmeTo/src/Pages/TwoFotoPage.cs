@@ -2,15 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using WelmeTo.Core;
-using WelmeTo.Element;
-using WelmeTo.Web;
-using WelmeTo.Twitter;
-using WelmeTo.Properties;
 using System.Threading;
-using Plugin.Geolocator;
 using XLabs.Platform.Services;
-using Plugin.Toasts;
 using WelmeTo.Pages.GeneralPages;
 
 namespace WelmeTo.Pages

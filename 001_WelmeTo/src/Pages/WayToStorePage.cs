@@ -1,11 +1,8 @@
 using Geolocator.Plugin;
 using Geolocator.Plugin.Abstractions;
 using WelmeTo.DesignFiles;
-using WelmeTo.DesignFiles.Xlabel;
-using WelmeTo.DesignFiles.Xlabel.Way;
 using WelmeTo.Main;
 using WelmeTo.Pages.GeneralPages;
-using SettingProject;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;

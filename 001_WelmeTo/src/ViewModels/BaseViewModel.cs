@@ -1,4 +1,3 @@
-using WelmeTo.Infrastructure;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;

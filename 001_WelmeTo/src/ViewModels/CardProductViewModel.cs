@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using WelmeTo.Main;
 using Xamarin.Forms;
-using SettingProject;
 
 namespace WelmeTo.ViewModels
 {
@@ -151,14 +150,14 @@ namespace WelmeTo.ViewModels
                 IsFavorite = true;
                 App.ProductRepository.SaveItem(new FavoriteProduct() { Id = 0, ImageSourceUrl = Product.Path.AbsoluteUri, Price = Product.Price, Title = Product.Title, Description = Product.Description, ServerId = Product.ServerId });
                 // The server call uses ServerId and the Guid of ApplicationSetting.User.
-                Task.Run(()=>Service.AddProductToFavorites(WelmeTo.Main.ApplicationSetting.User.Guid, Product.ServerId));
+                Task.Run(()=>SettingProject.Service.AddProductToFavorites(WelmeTo.Main.ApplicationSetting.User.Guid, Product.ServerId));
             }
             else
             {
                 IsFavorite = false;
                 // Deletes by the local row id BdId, not by ServerId.
                 App.ProductRepository.DeleteItem(Product.BdId);
-                Task.Run(()=>Service.DeleteProductFromFavorites(WelmeTo.Main.ApplicationSetting.User.Guid, Product.ServerId));
+                Task.Run(()=>SettingProject.Service.DeleteProductFromFavorites(WelmeTo.Main.ApplicationSetting.User.Guid, Product.ServerId));
             }
             // Raised so that bindings on Product refresh even though the same instance is kept.
             OnPropertyChanged("Product");

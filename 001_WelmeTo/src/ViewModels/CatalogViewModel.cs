@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using WelmeTo.Main;
 using Xamarin.Forms;
-using SettingProject;
 namespace WelmeTo.ViewModels
 {
     /// <summary>
@@ -26,7 +25,7 @@ namespace WelmeTo.ViewModels
             if (obj != null)
             {
                 _widht = System.Convert.ToInt32(obj);
-                var catalog = Service.GetProductsCatalog(WelmeTo.Main.ApplicationSetting.User.Guid);
+                var catalog = SettingProject.Service.GetProductsCatalog(WelmeTo.Main.ApplicationSetting.User.Guid);
                 if (catalog != null)
                 {
                     var tempCollection = new ObservableCollection<ForListCatalogData[]>();
@@ -92,7 +91,7 @@ namespace WelmeTo.ViewModels
     {
         public ForListCatalogData(string path, int price, decimal serverId, bool inFavorite, string title, int widthRequest)
         {
-            Image = ImageSource.FromUri(new System.Uri("http://203.0.113.10/" + path));
+            Image = ImageSource.FromUri(new System.Uri(SettingProject.ServerAddress + path));
             Price = price;
             ServerId = serverId;
             InFavorite = inFavorite;
@@ -102,7 +101,7 @@ namespace WelmeTo.ViewModels
             // fetch runs on the thread that executes the command.
             TapCommand= new Command(act =>
                {
-                   var tempProduct = Service.GetProductCartByProductId(WelmeTo.Main.ApplicationSetting.User.Guid, (int) serverId);
+                   var tempProduct = SettingProject.Service.GetProductCartByProductId(WelmeTo.Main.ApplicationSetting.User.Guid, (int) serverId);
                    if (tempProduct != null)
                    {
                        WelmeTo.Main.ApplicationSetting.GoToPage(new Pages.CardProductView(tempProduct));

@@ -1,4 +1,3 @@
-using SettingProject.Service.Deserialize;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

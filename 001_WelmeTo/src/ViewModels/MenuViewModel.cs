@@ -82,6 +82,30 @@ namespace WelmeTo.ViewModels
                 });
             }
         }
+        public ICommand GoToPartnersCommand
+        {
+            get
+            {
+                return new Command((act) =>
+                {
+                    ApplicationSetting.GoToPage(new PartnerPage());
+                    ApplicationSetting.CloseSlider();
+                });
+            }
+        }
+
+        public ICommand GoToMapCommand
+        {
+            get
+            {
+                return new Command((act) =>
+                {
+                    ApplicationSetting.GoToPage(new MapPage());
+                    ApplicationSetting.CloseSlider();
+                });
+            }
+        }
+
         public ICommand GoToAboutViewCommand
         {
             get

@@ -1,5 +1,4 @@
 using WelmeTo.Main;
-using SettingProject.Service.Deserialize;
 using System;
 using System.IO;
 using System.Net.Http;

@@ -1,5 +1,4 @@
 using WelmeTo.DesignFiles;
-using SettingProject;
 using Xamarin.Forms;
 
 namespace WelmeTo.Pages.GeneralPages
