@@ -330,6 +330,28 @@ namespace Stubs
             public IResourceDictionary GetSystemResources() => new ResourceDictionary();
         }
 
+        /// <summary>
+        /// The app's own storage (Xamarin.Forms keeps its image cache there), in the data folder.
+        /// </summary>
+        private class Store : IIsolatedStorageFile
+        {
+            private readonly string _root;
+
+            public Store(string root)
+            {
+                _root = root;
+                Directory.CreateDirectory(root);
+            }
+
+            private string Full(string path) => Path.Combine(_root, path);
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access));
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+        }
+
         private class NoTicker : Ticker
         {
             // Without a ticker the animations jump to their end values at once.
@@ -350,7 +372,7 @@ namespace Stubs
         public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
         public Color GetNamedColor(string name) => Color.Default;
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new System.Net.Http.HttpClient().GetStreamAsync(uri, cancellationToken);
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new Store(Path.Combine(DataFolder, "store"));
         public void OpenUriAction(Uri uri) => Show("открыт адрес: " + uri);
         public void QuitApplication() => Closed = true;
 

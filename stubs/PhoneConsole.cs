@@ -16,6 +16,7 @@ namespace Stubs
   clear ПОЛЕ             стереть текст поля
   pick [СПИСОК] ПУНКТ    выбрать пункт списка (или дату дд.мм.гггг)
   answer КНОПКА          ответить на сообщение
+  scroll [up]            провести пальцем вверх (up: вниз), прокрутив экран
   back | menu            кнопка «назад» | открыть боковое меню
   camera ФАЙЛ | gallery ФАЙЛ | qr ФАЙЛ   снимок камеры, фото из галереи, кадр сканера
   gps ШИРОТА ДОЛГОТА     задать положение
@@ -74,6 +75,8 @@ namespace Stubs
                         return (a.Count > 2 ? Pick(a[1], a[2]) : Pick(null, Arg(1))) ? null : "нет такого пункта";
                     case "answer":
                         return Answer(Arg(1)) ? null : "нет такой кнопки";
+                    case "scroll":
+                        return Scroll(Arg(1) == "up") ? null : "прокручивать некуда";
                     case "back":
                         Back();
                         return null;

@@ -37,6 +37,10 @@ namespace Stubs
                         builder.AppendLine("  " + shown.Text);
                     }
                 }
+                if (page != null && Scrollable(page))
+                {
+                    builder.AppendLine("  (ниже есть ещё: scroll)");
+                }
                 if (OpenPicker is Picker picker)
                 {
                     builder.AppendLine("  выбор: " + string.Join(" | ", picker.Items));
@@ -206,6 +210,44 @@ namespace Stubs
             });
         }
 
+        /// <summary>
+        /// A swipe up (down when back is true) in the middle of the largest scroll view on screen
+        /// that it moves; a scroll view turned upside down moves the other way.
+        /// </summary>
+        public bool Scroll(bool back = false)
+        {
+            return Invoke(() =>
+            {
+                var page = TopPage;
+                var scrollViews = new List<ShownView>();
+                if (page != null)
+                {
+                    Collect(page, Matrix3x2.Identity, new List<Tuple<VisualElement, Matrix3x2>>(), scrollViews, true);
+                }
+                foreach (var shown in scrollViews.OrderByDescending(s => s.View.Width * s.View.Height))
+                {
+                    var scrollView = (ScrollView)shown.View;
+                    var up = Vector2.TransformNormal(new Vector2(0, back ? 1 : -1), shown.ToPage);
+                    var step = (up.Y < 0 ? -1 : 1) * scrollView.Height * 0.8;
+                    var max = Math.Max(0, scrollView.ContentSize.Height - scrollView.Height);
+                    var y = Math.Max(0, Math.Min(max, scrollView.ScrollY - step));
+                    if (Math.Abs(y - scrollView.ScrollY) > 0.5)
+                    {
+                        ((IScrollViewController)scrollView).SetScrolledPosition(scrollView.ScrollX, y);
+                        return true;
+                    }
+                }
+                return false;
+            });
+        }
+
+        private static bool Scrollable(Page page)
+        {
+            var scrollViews = new List<ShownView>();
+            Collect(page, Matrix3x2.Identity, new List<Tuple<VisualElement, Matrix3x2>>(), scrollViews, true);
+            return scrollViews.Select(v => (ScrollView)v.View).Any(v => v.Rotation == 0 && v.ScrollY + v.Height < v.ContentSize.Height - 1);
+        }
+
         private ShownView Find(string text, int index)
         {
             var page = TopPage;
@@ -316,7 +358,7 @@ namespace Stubs
             return list;
         }
 
-        private static void Collect(Element element, Matrix3x2 parentToPage, List<Tuple<VisualElement, Matrix3x2>> clips, List<ShownView> list)
+        private static void Collect(Element element, Matrix3x2 parentToPage, List<Tuple<VisualElement, Matrix3x2>> clips, List<ShownView> list, bool scrollViews = false)
         {
             var view = element as VisualElement;
             var toPage = parentToPage;
@@ -330,7 +372,7 @@ namespace Stubs
                 var center = Vector2.Transform(new Vector2((float)view.Width / 2, (float)view.Height / 2), toPage);
                 var onScreen = center.X >= 0 && center.Y >= 0 && center.X <= DisplayWidth && center.Y <= DisplayHeight
                     && clips.All(c => Inside(c.Item1, c.Item2, center));
-                var text = onScreen ? Describe(view) : null;
+                var text = onScreen ? (scrollViews ? (view is ScrollView ? "" : null) : Describe(view)) : null;
                 if (text != null)
                 {
                     list.Add(new ShownView { View = view, Text = text, ToPage = toPage });
@@ -342,7 +384,7 @@ namespace Stubs
             }
             foreach (var child in ((IElementController)element).LogicalChildren)
             {
-                Collect(child, toPage, clips, list);
+                Collect(child, toPage, clips, list, scrollViews);
             }
         }
 

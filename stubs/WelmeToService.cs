@@ -3,8 +3,9 @@
 // process with the JSON replies the app reads (the shapes of 001_WelmeTo/src/Deserialize.cs).
 // Fixed data (partners, shops, products, offers, tips) is read from WelmeToServiceData.json next to
 // this assembly. Mutable state is one JSON file <Personal>/WelmeToServer.json and photo files under
-// <Personal>/server/ (on Linux <Personal> is $HOME/Documents); the state is loaded on every call, so
-// changing HOME between calls switches servers.
+// <Personal>/server/ (on Linux <Personal> is $HOME/Documents, the app's data folder, unless
+// StateFolder is set); the state is loaded on every call, so changing HOME between calls switches
+// servers.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -79,6 +80,8 @@ namespace WelmeTo.Droid.WelmeToService
                     user.Phone = phone;
                 }
                 user.Password = Random.Shared.Next(10000).ToString("D4");
+                // The password goes to the phone as an SMS.
+                Stubs.Phone.Current?.Show("SMS на +7" + phone + ": ваш пароль " + user.Password);
                 return Ok(new[] { new { Password = user.Password } });
             });
         }
@@ -538,8 +541,14 @@ namespace WelmeTo.Droid.WelmeToService
         /// </summary>
         private static string Personal()
         {
-            return Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify);
+            return StateFolder ?? Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify);
         }
+
+        /// <summary>
+        /// Where the server keeps its state when it is not the app's data folder: the start sets it
+        /// so that the phones it starts share one server.
+        /// </summary>
+        public static string StateFolder { get; set; }
 
         private static void WriteServerFile(string relativePath, byte[] bytes)
         {

@@ -237,20 +237,23 @@ namespace WelmeTo
                 var responce = "";
                 Task.Run(() => { responce = DependencyService.Get<IWelmeToService>().GetFavoriteProducts(guid); }, _cancelToken.Token).Wait();
 
-                // The product built here is never returned or stored, so this method's only
-                // visible effect is raising ErrorEvent on a failed reply.
-                var productDetails = new Product();
-
                 var myData = SotialLoginPage.Serializer.Deserialize<DeserializeProductCart>(responce);
 
                 if (myData.Success)
                 {
-                    // Reads only the first item; an empty Data list throws here and the exception
-                    // is swallowed silently.
-                    productDetails.Description = myData.Data[0].Description;
-                    productDetails.Price = myData.Data[0].Price;
-                    productDetails.Title = myData.Data[0].Title;
-                    productDetails.Path = new Uri(CreatePhotoPaht(myData.Data[0].Path));
+                    // Each favourite from the server is stored as a local favourite row.
+                    foreach (var product in myData.Data)
+                    {
+                        App.ProductRepository.SaveItem(new FavoriteProduct
+                        {
+                            Id = 0,
+                            ServerId = (int) product.productId,
+                            ImageSourceUrl = CreatePhotoPaht(product.Path),
+                            Title = product.Title,
+                            Price = product.Price,
+                            Description = product.Description
+                        });
+                    }
                 }
                 else
                 {

@@ -175,8 +175,9 @@ namespace WelmeTo.Pages
                                 };
                                 App.FigureRepository.SaveItem(fig);
                             }
-                            // The next page is opened before this one is closed.
-                            ApplicationSetting.GoToPage(new ClientView());
+                            // A newly registered user sees the welcome screen before home; the next
+                            // page is opened before this one is closed.
+                            ApplicationSetting.GoToPage(new BasePage(false) { BackgroundColor = MyColor.DarkGray, Content = CreatorElements.CreateScreenFirstEnter() });
                             ApplicationSetting.ClosePage(this);
                         }
                         this.IsLoading = false;

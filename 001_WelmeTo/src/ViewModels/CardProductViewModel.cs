@@ -155,8 +155,7 @@ namespace WelmeTo.ViewModels
             else
             {
                 IsFavorite = false;
-                // Deletes by the local row id BdId, not by ServerId.
-                App.ProductRepository.DeleteItem(Product.BdId);
+                App.ProductRepository.DeleteItemFromServerId(Product.ServerId);
                 Task.Run(()=>SettingProject.Service.DeleteProductFromFavorites(WelmeTo.Main.ApplicationSetting.User.Guid, Product.ServerId));
             }
             // Raised so that bindings on Product refresh even though the same instance is kept.
