@@ -295,7 +295,8 @@ namespace Gcm.Client
         {
             var type = context.GetType().Assembly.GetTypes().First(t => typeof(GcmServiceBase).IsAssignableFrom(t) && t.GetCustomAttribute<ServiceAttribute>() != null);
             var service = (GcmServiceBase)Activator.CreateInstance(type);
-            var registrationId = "APA91" + Guid.NewGuid().ToString("N");
+            // One registration id per app install, as the push service gives.
+            var registrationId = "APA91" + Stubs.Phone.Current.GetMD5Hash(Stubs.Phone.Current.DataFolder);
             Stubs.Phone.Current.PushReceiver = (caption, text) =>
             {
                 var extras = new Android.OS.Bundle();

@@ -78,7 +78,7 @@ namespace Stubs
         /// </summary>
         public bool Type(string entryName, string text)
         {
-            var entry = Invoke(() => Find(entryName, 1)?.View as Entry);
+            var entry = Invoke(() => Find(entryName, 1, v => v is Entry)?.View as Entry);
             if (entry == null || !Invoke(() => Usable(entry)))
             {
                 return false;
@@ -102,7 +102,7 @@ namespace Stubs
         /// </summary>
         public bool Clear(string entryName)
         {
-            var entry = Invoke(() => Find(entryName, 1)?.View as Entry);
+            var entry = Invoke(() => Find(entryName, 1, v => v is Entry)?.View as Entry);
             if (entry == null || !Invoke(() => Usable(entry)))
             {
                 return false;
@@ -127,7 +127,7 @@ namespace Stubs
         {
             return Invoke(() =>
             {
-                var view = pickerName == null ? OpenPicker : Find(pickerName, 1)?.View;
+                var view = pickerName == null ? OpenPicker : Find(pickerName, 1, v => v is Picker || v is DatePicker)?.View;
                 if (view is Picker picker && picker.Items.Contains(item) && Usable(picker))
                 {
                     picker.SelectedIndex = picker.Items.IndexOf(item);
@@ -248,14 +248,14 @@ namespace Stubs
             return scrollViews.Select(v => (ScrollView)v.View).Any(v => v.Rotation == 0 && v.ScrollY + v.Height < v.ContentSize.Height - 1);
         }
 
-        private ShownView Find(string text, int index)
+        private ShownView Find(string text, int index, Func<VisualElement, bool> kind = null)
         {
             var page = TopPage;
             if (page == null)
             {
                 return null;
             }
-            var shown = Visible(page).Where(s => s.View is Label || s.View is Button || s.View is Image || s.View is InputView || s.View is Picker || s.View is DatePicker).ToList();
+            var shown = Visible(page).Where(s => kind == null || kind(s.View)).ToList();
             var exact = shown.Where(s => Names(s.View).Any(n => n == text)).ToList();
             var matches = exact.Count > 0 ? exact : shown.Where(s => Names(s.View).Any(n => n.Contains(text))).ToList();
             return index >= 1 && index <= matches.Count ? matches[index - 1] : null;
@@ -270,6 +270,7 @@ namespace Stubs
                 case Image image: return new[] { ImageName(image.Source) };
                 case Entry entry: return new[] { entry.Placeholder ?? "", entry.Text ?? "" };
                 case Picker picker: return new[] { picker.Title ?? "" };
+                case DatePicker _: return new[] { "дата" };
                 default: return new[] { "" };
             }
         }
@@ -302,6 +303,9 @@ namespace Stubs
                 case Editor editor: return "<" + editor.Text + ">" + disabled;
                 case Picker picker: return "{" + picker.Title + ": " + picker.SelectedItem + "}" + disabled;
                 case DatePicker datePicker: return "{дата: " + datePicker.Date.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture) + "}" + disabled;
+                case WebView webView when webView.Source is HtmlWebViewSource html:
+                    var page = System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(html.Html ?? "", "<[^>]+>", " "));
+                    return "веб: " + System.Text.RegularExpressions.Regex.Replace(page, "\\s+", " ").Trim();
                 case WebView webView: return "веб: " + (webView.Source as UrlWebViewSource)?.Url;
                 case Xamarin.Forms.Maps.Map map: return "карта: " + map.VisibleRegion.Center.Latitude.ToString(CultureInfo.InvariantCulture) + ", " + map.VisibleRegion.Center.Longitude.ToString(CultureInfo.InvariantCulture);
                 default: return null;
