@@ -60,7 +60,7 @@ namespace Stubs
         public AlertArguments Alert { get; private set; }
         public VisualElement OpenPicker { get; private set; }
         public List<string> Errors { get; } = new List<string>();
-        public List<string> Shown { get; } = new List<string>();
+        private readonly List<string> _shown = new List<string>();
         public bool Closed { get; private set; }
         internal Action<string, string> PushReceiver { get; set; }
 
@@ -176,7 +176,7 @@ namespace Stubs
             lock (_news)
             {
                 _news.Add(text);
-                Shown.Add(text);
+                _shown.Add(text);
             }
         }
 
@@ -187,6 +187,20 @@ namespace Stubs
                 _notifications[id] = title + ": " + text;
             }
             Show("уведомление: " + title + ": " + text);
+        }
+
+        /// <summary>
+        /// Every toast, notification, SMS and message that the phone has shown.
+        /// </summary>
+        public IReadOnlyList<string> Shown
+        {
+            get
+            {
+                lock (_news)
+                {
+                    return _shown.ToList();
+                }
+            }
         }
 
         public IReadOnlyCollection<string> Notifications

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
+using SkiaSharp;
 using SocialNetworks;
 using Stubs;
 using WelmeTo;
@@ -27,9 +30,15 @@ namespace WelmeTo.Tests
         }
 
         /// <summary>
+        /// The server stand-in that the app talks to, for what other users do and for what the server
+        /// now holds.
+        /// </summary>
+        protected Droid.WelmeToService.WelmeToService Server { get; } = new Droid.WelmeToService.WelmeToService();
+
+        /// <summary>
         /// Starts (or restarts) the app on the same data folder and waits for the splash to end.
         /// </summary>
-        protected void Start()
+        protected void Start(bool waitForSplash = true)
         {
             foreach (var type in new[] { typeof(UserInformation), typeof(SettingProject), typeof(ApplicationSetting), typeof(App), typeof(ForPublishSotial), typeof(Droid.GcmService) })
             {
@@ -45,7 +54,66 @@ namespace WelmeTo.Tests
             SettingProject.FacebookApiAddress = SignIn.BaseAddress + "fb/";
             Phone = new Phone(Folder);
             Phone.Launch(typeof(Droid.MainActivity).Assembly);
-            Assert.True(Phone.WaitFor(() => !(Phone.TopPage is Pages.StartPage), 15000));
+            if (waitForSplash)
+                WaitFor(() => !(Phone.TopPage is Pages.StartPage), 15000);
+        }
+
+        /// <summary>
+        /// A new user registers with name and phone and goes through the welcome screen to home.
+        /// </summary>
+        protected void RegisterByPhone(string name = "Анна", string phone = "9123456789")
+        {
+            Type("Имя", name);
+            Type("Номер телефона", phone);
+            Tap("Регистрация");
+            WaitForPage<Pages.RegistrationPage>();
+            Tap("Ввод");
+            WaitFor(() => Phone.Screen().Contains("Начать"));
+            Tap("Начать");
+            WaitForPage<Pages.OptionPushPage>();
+            Tap("Нет");
+            WaitForPage<Pages.ClientView>();
+        }
+
+        /// <summary>
+        /// Another user, on another phone, has sent two photos to the vote; their ids.
+        /// </summary>
+        protected int[] OtherUsersPair(string phone = "9000000001")
+        {
+            Server.registerNewUser(phone, "Вера");
+            var password = (string)JObject.Parse(Server.registerNewUser(phone, "Вера"))["Data"][0]["Password"];
+            var guid = (string)JObject.Parse(Server.authorizeWithPhone(phone, password))["Data"][0]["Guid"];
+            var photo = Convert.ToBase64String(File.ReadAllBytes(Photo("other.jpg")));
+            var data = JObject.Parse(Server.addNewPhotos(guid, photo, photo, null, Guid.NewGuid().ToString()))["Data"];
+            return new[] { (int)data[0]["Id"], (int)data[1]["Id"] };
+        }
+
+        /// <summary>
+        /// A small JPEG photo in the test's folder.
+        /// </summary>
+        protected string Photo(string name, uint color = 0xFFCC3366)
+        {
+            var path = Path.Combine(Folder, name);
+            using (var bitmap = new SKBitmap(64, 48))
+            {
+                bitmap.Erase(new SKColor(color));
+                File.WriteAllBytes(path, SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 90).ToArray());
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// The current user as the server knows it.
+        /// </summary>
+        protected JObject ServerUser()
+        {
+            var state = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Documents", "WelmeToServer.json")));
+            return (JObject)state["Users"].First(u => (string)u["Guid"] == UserInformation.UserGuid);
+        }
+
+        protected bool Toasted(string text)
+        {
+            return Phone.Shown.Any(s => s.Contains(text));
         }
 
         protected string Screen => Phone.Screen();

@@ -82,12 +82,13 @@ namespace WelmeTo
         }
 
         /// <summary>
-        /// Публикует лучший образ на стене пользователя и сообщает о публикации серверу
+        /// Публикует образ, открытый на экране (SourceForPullOnWall, the best look after a vote), на
+        /// стене пользователя и сообщает о публикации серверу
         /// </summary>
         public void PublishNewNoteOnWall(string network, decimal? shopId, decimal? photoId)
         {
             var message = "Мой образ в Look&Like";
-            var photo = UserInformation.BestPhoto?.ToString();
+            var photo = UserInformation.SourceForPullOnWall?.ToString();
             Task.Run(() =>
             {
                 try
