@@ -1,0 +1,91 @@
+using System.Linq;
+using WelmeTo.Pages;
+using Xunit;
+
+namespace WelmeTo.Tests
+{
+    /// <summary>
+    /// Catalogue, product card, partners' stores and the map (jobs 12, 13, 15, 22).
+    /// </summary>
+    public class ShopTests : AppTest
+    {
+        public ShopTests()
+        {
+            RegisterByPhone();
+        }
+
+        [Fact]
+        public void CatalogueOpensAProductCard()
+        {
+            Phone.Menu();
+            Tap("Каталог");
+            WaitFor(() => Phone.Screen().Contains("Блузка шелковая"));
+            Assert.Contains("3490 руб.", Screen);
+            Tap("Блузка шелковая");
+            WaitForPage<CardProductView>();
+            Assert.Contains("Артикул: BL-2002", Screen);
+        }
+
+        [Fact]
+        public void ProductCardKeepsTheFavouriteAndOpensItsSections()
+        {
+            Phone.Menu();
+            Tap("Каталог");
+            WaitFor(() => Phone.Screen().Contains("Блузка шелковая"));
+            Tap("Блузка шелковая");
+            WaitForPage<CardProductView>();
+
+            Tap("В избранное");
+            Assert.Contains("[В избранном]", Screen);
+            WaitFor(() => ServerUser()["Favorites"].Any());
+            Assert.True(App.ProductRepository.HaveThisIdInFavorite(2));
+
+            Assert.DoesNotContain("Шелк 90%", Screen);
+            Tap("Состав");
+            Assert.Contains("Шелк 90%", Screen);
+
+            Tap("Купить");
+            Assert.True(Toasted("открыт адрес: http://store.example/products/2"));
+
+            Tap("В избранном");
+            Assert.Contains("[В избранное]", Screen);
+            WaitFor(() => !ServerUser()["Favorites"].Any());
+            Phone.Back();
+            Phone.Back();
+            WaitForPage<ClientView>();
+            Tap("Избранное");
+            Phone.WaitIdle();
+            Assert.DoesNotContain("products/2.jpg", Screen);
+        }
+
+        [Fact]
+        public void TheWayToTheNearestStoreOfAPartner()
+        {
+            Phone.Menu();
+            Tap("Партнеры");
+            WaitFor(() => Phone.Screen().Contains("partners/1.png"));
+            Tap("partners/1.png");
+            WaitForPage<FindStorePage>();
+            Tap("Да");
+            WaitForPage<WayToStorePage>();
+            Phone.SetPosition(55.788, 37.677);
+            WaitFor(() => Phone.Screen().Contains("Проезд:"));
+            Assert.Contains("Москва, ул. Русаковская, д. 31", Screen);
+            Assert.Contains(".2 км", Screen);
+
+            Tap("Проложить маршрут");
+            WaitForPage<MapShopWebPage>();
+            Assert.Contains("saddr=55.788,37.677&daddr=55.789,37.679", Screen);
+        }
+
+        [Fact]
+        public void MapShowsMyPosition()
+        {
+            Phone.Menu();
+            Tap("Карта");
+            WaitForPage<MapPage>();
+            Phone.SetPosition(55.7, 37.6);
+            WaitFor(() => Phone.Screen().Contains("карта: 55.7, 37.6"));
+        }
+    }
+}
