@@ -59,6 +59,23 @@ namespace WelmeTo.Tests
         }
 
         [Fact]
+        public void FavouritesComeBackFromTheServerAfterTheLocalStoreIsLost()
+        {
+            Phone.Menu();
+            Tap("Каталог");
+            WaitFor(() => Phone.Screen().Contains("Блузка шелковая"));
+            Tap("Блузка шелковая");
+            WaitForPage<CardProductView>();
+            Tap("В избранное");
+            WaitFor(() => ServerUser()["Favorites"].Any());
+
+            System.IO.File.Delete(System.IO.Path.Combine(Folder, "Documents", "WelmeTo.db"));
+            Start();
+            Tap("Избранное");
+            WaitFor(() => Phone.Screen().Contains("products/2.jpg"));
+        }
+
+        [Fact]
         public void TheWayToTheNearestStoreOfAPartner()
         {
             Phone.Menu();

@@ -70,6 +70,7 @@ namespace WelmeTo.Pages
 
             _entryPhone.TextChanged += EntryPhone_TextChanged;
             _entryPhone.Focused += EntryPhone_Focused;
+            _entryPhone.Unfocused += EntryPhone_Focused;
 
             _relative.Children.Add(_entryPhone,
                 Constraint.RelativeToView(_entryLogin, (parent, v) => v.X),
