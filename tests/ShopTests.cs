@@ -14,26 +14,28 @@ namespace WelmeTo.Tests
             RegisterByPhone();
         }
 
-        [Fact]
-        public void CatalogueOpensAProductCard()
+        private void OpenCard()
         {
             Phone.Menu();
             Tap("Каталог");
             WaitFor(() => Phone.Screen().Contains("Блузка шелковая"));
-            Assert.Contains("3490 руб.", Screen);
             Tap("Блузка шелковая");
             WaitForPage<CardProductView>();
-            Assert.Contains("Артикул: BL-2002", Screen);
+        }
+
+        [Fact]
+        public void CatalogueOpensAProductCard()
+        {
+            OpenCard();
+            var card = Screen;
+            Assert.Contains("3490 руб.", card);
+            Assert.Contains("Артикул: BL-2002", card);
         }
 
         [Fact]
         public void ProductCardKeepsTheFavouriteAndOpensItsSections()
         {
-            Phone.Menu();
-            Tap("Каталог");
-            WaitFor(() => Phone.Screen().Contains("Блузка шелковая"));
-            Tap("Блузка шелковая");
-            WaitForPage<CardProductView>();
+            OpenCard();
 
             Tap("В избранное");
             Assert.Contains("[В избранном]", Screen);
@@ -61,11 +63,7 @@ namespace WelmeTo.Tests
         [Fact]
         public void FavouritesComeBackFromTheServerAfterTheLocalStoreIsLost()
         {
-            Phone.Menu();
-            Tap("Каталог");
-            WaitFor(() => Phone.Screen().Contains("Блузка шелковая"));
-            Tap("Блузка шелковая");
-            WaitForPage<CardProductView>();
+            OpenCard();
             Tap("В избранное");
             WaitFor(() => ServerUser()["Favorites"].Any());
 
