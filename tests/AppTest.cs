@@ -107,8 +107,25 @@ namespace WelmeTo.Tests
         /// </summary>
         protected JObject ServerUser()
         {
-            var state = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Documents", "WelmeToServer.json")));
-            return (JObject)state["Users"].First(u => (string)u["Guid"] == UserInformation.UserGuid);
+            return (JObject)ServerState()["Users"].First(u => (string)u["Guid"] == UserInformation.UserGuid);
+        }
+
+        /// <summary>
+        /// The server's state file; read again while the server is writing it.
+        /// </summary>
+        protected JObject ServerState()
+        {
+            for (var i = 0; ; i++)
+            {
+                try
+                {
+                    return JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Documents", "WelmeToServer.json")));
+                }
+                catch (Exception) when (i < 20)
+                {
+                    System.Threading.Thread.Sleep(50);
+                }
+            }
         }
 
         protected bool Toasted(string text)
@@ -120,7 +137,17 @@ namespace WelmeTo.Tests
 
         protected void WaitFor(Func<bool> condition, int timeoutMs = 10000)
         {
-            Assert.True(Phone.WaitFor(condition, timeoutMs), Phone.Screen());
+            Assert.True(Phone.WaitFor(() =>
+            {
+                try
+                {
+                    return condition();
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            }, timeoutMs), Phone.Screen());
         }
 
         protected void WaitForPage<T>(int timeoutMs = 10000)

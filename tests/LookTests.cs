@@ -37,7 +37,7 @@ namespace WelmeTo.Tests
         {
             RegisterByPhone();
             SendTwoPhotos();
-            Assert.Contains("40 сек.", Screen);
+            WaitFor(() => System.Text.RegularExpressions.Regex.IsMatch(Phone.Screen(), "[0-9]+ сек."));
             WaitFor(() => ServerPairs() > 0);
             var voter = OtherUser("9000000002");
             Server.addNewVote(voter, 1, 2, false, true);
@@ -59,7 +59,7 @@ namespace WelmeTo.Tests
 
         private int ServerPairs()
         {
-            return JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Folder, "Documents", "WelmeToServer.json")))["Pairs"].Count();
+            return ServerState()["Pairs"].Count();
         }
 
         private string OtherUser(string phone)

@@ -56,7 +56,7 @@ namespace WelmeTo.Tests
             Phone.Back();
             WaitForPage<ClientView>();
             Tap("Избранное");
-            Phone.WaitIdle();
+            WaitFor(() => !((ViewModels.ClientViewModel)Phone.TopPage.BindingContext).IsSelectedImages && ((ViewModels.ClientViewModel)Phone.TopPage.BindingContext).CoollectionImage.Count == 0);
             Assert.DoesNotContain("products/2.jpg", Screen);
         }
 

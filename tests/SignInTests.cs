@@ -52,7 +52,7 @@ namespace WelmeTo.Tests
             WaitForPage<RegistrationPage>();
             Tap("Выслать ещё раз");
             Tap("Ввод");
-            Assert.True(Toasted("Неверный пароль"));
+            WaitFor(() => Toasted("Неверный пароль"));
             Assert.IsType<RegistrationPage>(Phone.TopPage);
 
             var sms = Phone.Shown.Last(s => s.StartsWith("SMS"));
