@@ -219,11 +219,7 @@ namespace Stubs
             return Invoke(() =>
             {
                 var page = TopPage;
-                var scrollViews = new List<ShownView>();
-                if (page != null)
-                {
-                    Collect(page, Matrix3x2.Identity, new List<Tuple<VisualElement, Matrix3x2>>(), scrollViews, true);
-                }
+                var scrollViews = page == null ? new List<ShownView>() : ScrollViews(page);
                 foreach (var shown in scrollViews.OrderByDescending(s => s.View.Width * s.View.Height))
                 {
                     var scrollView = (ScrollView)shown.View;
@@ -241,11 +237,19 @@ namespace Stubs
             });
         }
 
-        private static bool Scrollable(Page page)
+        /// <summary>
+        /// The scroll views on the screen, in drawing order.
+        /// </summary>
+        private static List<ShownView> ScrollViews(Page page)
         {
             var scrollViews = new List<ShownView>();
             Collect(page, Matrix3x2.Identity, new List<Tuple<VisualElement, Matrix3x2>>(), scrollViews, true);
-            return scrollViews.Select(v => (ScrollView)v.View).Any(v => v.Rotation == 0 && v.ScrollY + v.Height < v.ContentSize.Height - 1);
+            return scrollViews;
+        }
+
+        private static bool Scrollable(Page page)
+        {
+            return ScrollViews(page).Select(v => (ScrollView)v.View).Any(v => v.Rotation == 0 && v.ScrollY + v.Height < v.ContentSize.Height - 1);
         }
 
         private ShownView Find(string text, int index, Func<VisualElement, bool> kind = null)

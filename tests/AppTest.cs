@@ -80,12 +80,20 @@ namespace WelmeTo.Tests
         /// </summary>
         protected int[] OtherUsersPair(string phone = "9000000001")
         {
-            Server.registerNewUser(phone, "Вера");
-            var password = (string)JObject.Parse(Server.registerNewUser(phone, "Вера"))["Data"][0]["Password"];
-            var guid = (string)JObject.Parse(Server.authorizeWithPhone(phone, password))["Data"][0]["Guid"];
+            var guid = OtherUser(phone, "Вера");
             var photo = Convert.ToBase64String(File.ReadAllBytes(Photo("other.jpg")));
             var data = JObject.Parse(Server.addNewPhotos(guid, photo, photo, null, Guid.NewGuid().ToString()))["Data"];
             return new[] { (int)data[0]["Id"], (int)data[1]["Id"] };
+        }
+
+        /// <summary>
+        /// Another user, on another phone, registered and signed in with phone and password; the
+        /// user's guid.
+        /// </summary>
+        protected string OtherUser(string phone, string name)
+        {
+            var password = (string)JObject.Parse(Server.registerNewUser(phone, name))["Data"][0]["Password"];
+            return (string)JObject.Parse(Server.authorizeWithPhone(phone, password))["Data"][0]["Guid"];
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace WelmeTo.Tests
             SendTwoPhotos();
             WaitFor(() => System.Text.RegularExpressions.Regex.IsMatch(Phone.Screen(), "[0-9]+ сек."));
             WaitFor(() => ServerPairs() > 0);
-            var voter = OtherUser("9000000002");
+            var voter = OtherUser("9000000002", "Борис");
             Server.addNewVote(voter, 1, 2, false, true);
 
             WaitForPage<VoitingResultPage>(50000);
@@ -60,13 +60,6 @@ namespace WelmeTo.Tests
         private int ServerPairs()
         {
             return ServerState()["Pairs"].Count();
-        }
-
-        private string OtherUser(string phone)
-        {
-            Server.registerNewUser(phone, "Борис");
-            var password = (string)JObject.Parse(Server.registerNewUser(phone, "Борис"))["Data"][0]["Password"];
-            return (string)JObject.Parse(Server.authorizeWithPhone(phone, password))["Data"][0]["Guid"];
         }
 
         /// <summary>
