@@ -101,6 +101,14 @@ namespace WelmeTo.Tests
             WaitForPage<MapPage>();
             Phone.SetPosition(55.7, 37.6);
             WaitFor(() => Phone.Screen().Contains("карта: 55.7, 37.6"));
+
+            Phone.Back();
+            Phone.WaitIdle();
+            Phone.SetPosition(55.66, 37.49);
+            Phone.Menu();
+            Tap("Карта");
+            WaitFor(() => Phone.Screen().Contains("карта: 55.66, 37.49"));
+            Assert.Empty(Phone.Errors);
         }
     }
 }
