@@ -21,8 +21,6 @@ namespace SocialNetworks
 {
     public class SignInServer : IDisposable
     {
-        private static readonly byte[] Photo = Convert.FromBase64String(
-            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
         private static readonly JsonSerializerOptions ReadOptions = new JsonSerializerOptions
         {
             PropertyNamingPolicy = JsonNamingPolicy.SnakeCaseLower,
@@ -136,7 +134,7 @@ namespace SocialNetworks
                     response = new[] { new { id = vkUser.Id, first_name = vkUser.FirstName, last_name = vkUser.LastName, photo_max = BaseAddress + "vk/photo/" + vkUser.Id + ".jpg" } }
                 });
             }
-            else if (route == "GET /vk/method/wall.post" || route == "POST /vk/method/wall.post")
+            else if (route == "POST /vk/method/wall.post")
             {
                 Reply(response, 200, vkUser == null ? VkAuthError
                     : new { response = new { post_id = AddPost("VK " + vkUser.Id, query["message"], query["attachments"]) } });
@@ -161,12 +159,6 @@ namespace SocialNetworks
             {
                 Reply(response, fbUser == null ? 400 : 200, fbUser == null ? FbAuthError
                     : new { id = fbUser.Id + "_" + AddPost("Facebook " + fbUser.Id, query["message"], query["link"]) });
-            }
-            else if (request.HttpMethod == "GET" && (_accounts.Vk.Any(a => path == "/vk/photo/" + a.Id + ".jpg")
-                || _accounts.Facebook.Any(a => path == "/fb/photo/" + a.Id + ".jpg")))
-            {
-                response.ContentType = "image/png";
-                response.OutputStream.Write(Photo, 0, Photo.Length);
             }
             else
             {

@@ -194,7 +194,7 @@ namespace WelmeTo.Droid.WelmeToService
 
         public string getSpecialOffers(string guid, int photoId, int? shopId)
         {
-            return CallUser(guid, false, (s, user) => Ok(LoadData()["Offers"]));
+            return CallUser(guid, false, (s, user) => FindPair(s, photoId) == null ? Fail(NoPhoto) : Ok(LoadData()["Offers"]));
         }
 
         public string getProductCart(string guid, int offerId)
