@@ -270,24 +270,20 @@ namespace Stubs
 
         internal async Task<double[]> GetPosition(int timeoutMs)
         {
-            var request = new TaskCompletionSource<double[]>(TaskCreationOptions.RunContinuationsAsynchronously);
-            _positionRequest = request;
             if (_position != null)
             {
                 // A known fix comes, as on a phone, through a callback after the caller has returned.
-                var position = _position;
-                Post(() => request.TrySetResult(position));
+                await Task.Yield();
+                return _position;
             }
-            else
-            {
-                Show("ждёт: gps ШИРОТА ДОЛГОТА");
-            }
-            var done = await Task.WhenAny(request.Task, Task.Delay(timeoutMs < 0 ? Timeout.Infinite : timeoutMs));
-            if (done != request.Task)
+            _positionRequest = new TaskCompletionSource<double[]>(TaskCreationOptions.RunContinuationsAsynchronously);
+            Show("ждёт: gps ШИРОТА ДОЛГОТА");
+            var done = await Task.WhenAny(_positionRequest.Task, Task.Delay(timeoutMs < 0 ? Timeout.Infinite : timeoutMs));
+            if (done != _positionRequest.Task)
             {
                 throw new TaskCanceledException("GPS timeout");
             }
-            return request.Task.Result;
+            return _positionRequest.Task.Result;
         }
 
         public bool Push(string caption, string text)
