@@ -79,6 +79,11 @@ namespace Android.Graphics
             }
             return true;
         }
+
+        public void Recycle()
+        {
+            Skia.Dispose();
+        }
     }
 
     public static class BitmapFactory

@@ -5,7 +5,7 @@
 // this assembly. Mutable state is one JSON file <Personal>/WelmeToServer.json and photo files under
 // <Personal>/server/ (on Linux <Personal> is $HOME/Documents, the app's data folder, unless
 // StateFolder is set); the state is loaded on every call, so changing HOME between calls switches
-// servers.
+// servers. While Unreachable is set, every call fails as a call to a server that cannot be reached.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -550,6 +550,20 @@ namespace WelmeTo.Droid.WelmeToService
         /// </summary>
         public static string StateFolder { get; set; }
 
+        /// <summary>
+        /// While set (by a test's own call), every call fails as a call to a server that cannot be
+        /// reached does.
+        /// </summary>
+        public static bool Unreachable { get; set; }
+
+        private static void CheckReachable()
+        {
+            if (Unreachable)
+            {
+                throw new System.Net.WebException("Сервер недоступен", System.Net.WebExceptionStatus.ConnectFailure);
+            }
+        }
+
         private static void WriteServerFile(string relativePath, byte[] bytes)
         {
             var path = Path.Combine(Personal(), "server", relativePath);
@@ -559,6 +573,7 @@ namespace WelmeTo.Droid.WelmeToService
 
         private static State LoadState()
         {
+            CheckReachable();
             var path = Path.Combine(Personal(), "WelmeToServer.json");
             return File.Exists(path) ? JsonConvert.DeserializeObject<State>(File.ReadAllText(path)) ?? new State() : new State();
         }
@@ -575,6 +590,7 @@ namespace WelmeTo.Droid.WelmeToService
         /// </summary>
         private static JObject LoadData()
         {
+            CheckReachable();
             var path = Path.Combine(AppContext.BaseDirectory, "WelmeToServiceData.json");
             return JObject.Parse(File.ReadAllText(path));
         }

@@ -1,4 +1,5 @@
-// Stand-in for XLabs (Forms.Controls, Ioc, Platform.Device, Platform.Services.Media, Serialization):
+// Stand-in for XLabs (Forms.Controls, Ioc, Platform.Device, Platform.Services.Media, Serialization
+// and Serialization.JsonNET):
 // only the members that the app calls. The device and its camera are the Phone stand-in's.
 using System;
 using System.Collections.Generic;
@@ -116,6 +117,16 @@ namespace XLabs.Ioc
 namespace XLabs.Serialization
 {
     public interface IJsonSerializer
+    {
+    }
+}
+
+namespace XLabs.Serialization.JsonNET
+{
+    /// <summary>
+    /// XLabs' Json.NET serializer; the app registers it and calls none of its members.
+    /// </summary>
+    public class JsonSerializer : IJsonSerializer
     {
     }
 }

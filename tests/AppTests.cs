@@ -23,6 +23,7 @@ namespace WelmeTo.Tests
             Phone.Menu();
             Tap("Профиль");
             WaitForPage<ProfileView>();
+            WaitFor(() => ((ViewModels.BaseViewModel)Phone.TopPage.BindingContext).IsInitialize);
             Type("Email", "anna@example.com");
             Tap("ye_ico_clothes");
             Assert.True(Phone.Pick(null, "46"));
@@ -107,6 +108,8 @@ namespace WelmeTo.Tests
                         bitmap.SetPixel(x, y, matrix[x, y] ? SKColors.Black : SKColors.White);
                 File.WriteAllBytes(qr, SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Png, 100).ToArray());
             }
+            Assert.NotNull(XLabs.Ioc.Resolver.Resolve<XLabs.Serialization.IJsonSerializer>());
+
             var scan = Task.Run(() => DependencyService.Get<IQrCodeScanningService>().ScanAsync());
             WaitFor(() => Phone.IsWaitingFor("qr"));
             Phone.Give("qr", qr);

@@ -17,6 +17,7 @@ namespace WelmeTo.Tests
         {
             Tap("camera");
             WaitForPage<TwoPhotoView>();
+            WaitFor(() => ((ViewModels.BaseViewModel)Phone.TopPage.BindingContext).IsInitialize);
             Tap("Начать голосование");
             Assert.DoesNotContain("сек.", Screen);
             Tap("photo_c", 1);
@@ -113,9 +114,24 @@ namespace WelmeTo.Tests
         public void ASavedLookOpensAndIsPublishedOnTheWall()
         {
             SignInWithSavedLooks();
-            Tap("photos/1.jpg");
+            // The main thread is busy while the look opens, so its offers come before its first
+            // layout.
+            Phone.Post(() =>
+            {
+                Phone.Tap("photos/1.jpg");
+                System.Threading.Thread.Sleep(1000);
+            });
             WaitForPage<SelectedFotoPage>();
             Assert.DoesNotContain("Сохранить", Screen);
+
+            // The look appears again after a product card.
+            WaitFor(() => Phone.Scroll() && Phone.Screen().Contains("Скидка 20% на летние платья"));
+            Tap("2390");
+            WaitForPage<CardProductView>();
+            Phone.Back();
+            WaitForPage<SelectedFotoPage>();
+            Assert.Single(Screen.Split('\n'), l => l.Contains("Скидка 20% на летние платья"));
+            Assert.Empty(Phone.Errors);
 
             Tap("share");
             Tap("ВКОНТАКТЕ");

@@ -27,6 +27,12 @@ namespace WelmeTo.Tests
         }
 
         [Fact]
+        public void MockupSizesScaleToTheDisplayWidth()
+        {
+            Assert.Equal(720f, Design.CalculateNewSize(640));
+        }
+
+        [Fact]
         public void ATieGoesToTheFirstPhoto()
         {
             Assert.True(new VotingResult { VotingFirstFoto = 50, VotingSecondFoto = 50 }.IsFirstImageVin);
@@ -43,6 +49,7 @@ namespace WelmeTo.Tests
                 figures.SaveItem(new FigureBd { PhotoId = 7, Mark = 20 });
                 figures.SaveItem(new FigureBd { PhotoId = 5, Mark = 30 });
                 Assert.Equal(new[] { 7, 5, 3 }, figures.Figures.Select(f => f.PhotoId));
+                Assert.Equal(5, figures.GetItem(figures.Figures[1].Id).PhotoId);
                 var saved = figures.Figures[0];
                 saved.Mark = 99;
                 Assert.Equal(saved.Id, figures.SaveItem(saved));

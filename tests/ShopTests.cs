@@ -21,6 +21,7 @@ namespace WelmeTo.Tests
             WaitFor(() => Phone.Screen().Contains("Блузка шелковая"));
             Tap("Блузка шелковая");
             WaitForPage<CardProductView>();
+            WaitFor(() => ((ViewModels.BaseViewModel)Phone.TopPage.BindingContext).IsInitialize);
         }
 
         [Fact]
@@ -30,6 +31,16 @@ namespace WelmeTo.Tests
             var card = Screen;
             Assert.Contains("3490 руб.", card);
             Assert.Contains("Артикул: BL-2002", card);
+
+            // The last of an odd number of products has a row of its own.
+            Phone.Back();
+            WaitFor(() =>
+            {
+                Phone.Scroll();
+                return Phone.Screen().Contains("Шарф вязаный");
+            });
+            Tap("Шарф вязаный");
+            WaitFor(() => Phone.Screen().Contains("Артикул: SH-7007"));
         }
 
         [Fact]
@@ -76,11 +87,35 @@ namespace WelmeTo.Tests
         [Fact]
         public void TheWayToTheNearestStoreOfAPartner()
         {
+            Droid.WelmeToService.WelmeToService.Unreachable = true;
+            try
+            {
+                Phone.Menu();
+                Tap("Партнеры");
+                WaitFor(() => Toasted("Сервер недоступен"));
+                WaitFor(() => !Phone.Screen().Contains("(time)"));
+            }
+            finally
+            {
+                Droid.WelmeToService.WelmeToService.Unreachable = false;
+            }
+            Phone.Back();
             Phone.Menu();
             Tap("Партнеры");
             WaitFor(() => Phone.Screen().Contains("partners/1.png"));
             Tap("partners/1.png");
             WaitForPage<FindStorePage>();
+
+            // No GPS fix within 10 s: the page stops loading and the route waits for a shop.
+            Tap("Да");
+            WaitForPage<WayToStorePage>();
+            WaitFor(() => Toasted("Не удалось определить местоположение"), 15000);
+            Assert.DoesNotContain("(time)", Screen);
+            Tap("Проложить маршрут");
+            Assert.IsType<WayToStorePage>(Phone.TopPage);
+            Assert.Empty(Phone.Errors);
+            Phone.Back();
+
             Tap("Да");
             WaitForPage<WayToStorePage>();
             Phone.SetPosition(55.788, 37.677);
@@ -90,12 +125,20 @@ namespace WelmeTo.Tests
 
             Tap("Проложить маршрут");
             WaitForPage<MapShopWebPage>();
+            WaitFor(() => !Phone.Screen().Contains("(time)"));
             Assert.Contains("saddr=55.788,37.677&daddr=55.789,37.679", Screen);
         }
 
         [Fact]
         public void MapShowsMyPosition()
         {
+            Phone.Menu();
+            Tap("Карта");
+            WaitForPage<MapPage>();
+            WaitFor(() => Toasted("Не удалось определить местоположение"), 15000);
+            Assert.Empty(Phone.Errors);
+            Phone.Back();
+
             Phone.Menu();
             Tap("Карта");
             WaitForPage<MapPage>();

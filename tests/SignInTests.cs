@@ -1,4 +1,7 @@
 using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using WelmeTo.Pages;
 using Xunit;
@@ -16,11 +19,25 @@ namespace WelmeTo.Tests
             Assert.IsType<EnterPage>(Phone.TopPage);
             RegisterByPhone("Анна");
 
+            // The server is busy for 10 s, so the sign-in outlasts the 5.5 s splash.
+            var sync = typeof(Droid.WelmeToService.WelmeToService).GetField("_sync", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var busy = new ManualResetEventSlim();
+            Task.Run(() =>
+            {
+                lock (sync)
+                {
+                    busy.Set();
+                    Thread.Sleep(10000);
+                }
+            });
+            busy.Wait();
             Start(false);
             Phone.WaitIdle();
             var splash = Screen;
             Assert.Contains("Совет:", splash);
             Assert.Contains("%", splash);
+            WaitFor(() => Phone.Screen().Contains("100%"));
+            Assert.IsType<StartPage>(Phone.TopPage);
             WaitForPage<ClientView>(15000);
             Assert.Contains("Анна", Screen);
         }
@@ -50,6 +67,18 @@ namespace WelmeTo.Tests
             Type("Номер телефона", "9123456789");
             Tap("Регистрация");
             WaitForPage<RegistrationPage>();
+            Droid.WelmeToService.WelmeToService.Unreachable = true;
+            try
+            {
+                Tap("Ввод");
+                WaitFor(() => Toasted("Сервер недоступен"));
+                WaitFor(() => !Phone.Screen().Contains("(time)"));
+            }
+            finally
+            {
+                Droid.WelmeToService.WelmeToService.Unreachable = false;
+            }
+
             Tap("Выслать ещё раз");
             Tap("Ввод");
             WaitFor(() => Toasted("Неверный пароль"));
@@ -83,8 +112,16 @@ namespace WelmeTo.Tests
         {
             Tap("Вконтакте");
             WaitForPage<SotialLoginPage>();
+            Assert.True(Phone.Open("https://oauth.vk.com/blank.html#error=access_denied&error_reason=user_denied"));
+            WaitForPage<EnterPage>();
+            Assert.DoesNotContain("(time)", Screen);
+
+            Tap("Вконтакте");
+            WaitForPage<SotialLoginPage>();
             Assert.True(Phone.Open("https://oauth.vk.com/blank.html#code=nobody"));
             WaitFor(() => Toasted("Не удалось войти через VK"));
+            Phone.WaitIdle();
+            Assert.Single(Phone.Shown, s => s.Contains("Не удалось войти через VK"));
             Assert.IsType<EnterPage>(Phone.TopPage);
 
             Tap("Вконтакте");
@@ -103,7 +140,7 @@ namespace WelmeTo.Tests
         {
             Tap("Facebook");
             WaitForPage<SotialLoginPage>();
-            Phone.Open("http://www.facebook.com/connect/login_success.html?code=olga&state=1");
+            Phone.Open("http://www.facebook.com/connect/login_success.html?code=olga#access_token=t2001&expires_in=5183999");
             WaitForPage<ClientView>();
             Assert.Contains("Ольга Петрова", Screen);
             Assert.Contains("fb/photo/2001.jpg", Screen);

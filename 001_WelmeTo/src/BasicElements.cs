@@ -359,7 +359,7 @@ namespace WelmeTo
         public void StartAnimation()
         {
             // A single long rotation of 10000 degrees over 100000 ms, about 36 degrees a second.
-            // Setting IsRunning to false does not stop it.
+            // Setting IsRunning to false stops it and turns the image back to 0.
             this.RotateTo(10000.0, 100000, null);
         }
 
@@ -378,6 +378,11 @@ namespace WelmeTo
                     _isRunning = value;
                     if (value)
                         StartAnimation();
+                    else
+                    {
+                        this.CancelAnimations();
+                        Rotation = 0;
+                    }
                 }
             }
         }
@@ -603,13 +608,17 @@ namespace WelmeTo
         }
 
         private bool _panelShowing;
+        private bool _isAnimating;
         /// <summary>
         /// async void, so callers cannot await it. ShowChanged fires before opening and after
         /// closing, so listeners see the change while the panel is hidden. PanelShowing flips only
-        /// after the scroll completes, so two quick taps can both read the old state.
+        /// after the scroll completes; a tap while the scroll runs is ignored.
         /// </summary>
         public async void AnimatePanelShowClose()
         {
+            if (_isAnimating)
+                return;
+            _isAnimating = true;
             if (!PanelShowing)
             {
                 OnShowChanged();
@@ -621,6 +630,7 @@ namespace WelmeTo
                 OnShowChanged();
             }
             PanelShowing = !PanelShowing;
+            _isAnimating = false;
         }
 
         public bool PanelShowing
@@ -813,12 +823,17 @@ namespace WelmeTo
         }
 
         private bool _panelShowing;
+        private bool _isAnimating;
         /// <summary>
         /// Same ordering as the top panel: the line and event come before opening, and after the
-        /// scroll when closing. The state flips only once the scroll has finished.
+        /// scroll when closing. The state flips only once the scroll has finished; a tap while the
+        /// scroll runs is ignored.
         /// </summary>
         public async void AnimatePanelShowClose()
         {
+            if (_isAnimating)
+                return;
+            _isAnimating = true;
             if (!PanelShowing)
             {
                 OnShowChanged();
@@ -832,6 +847,7 @@ namespace WelmeTo
                 OnShowChanged();
             }
             PanelShowing = !PanelShowing;
+            _isAnimating = false;
         }
 
         public bool PanelShowing

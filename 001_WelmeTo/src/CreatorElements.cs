@@ -76,6 +76,7 @@ namespace WelmeTo
             // needed once the real height is known.
             heartLabel.SizeChanged += (sender, e) => relative.ForceLayout();
             qrLabel.SizeChanged += (sender, e) => relative.ForceLayout();
+            fotoLabel.SizeChanged += (sender, e) => relative.ForceLayout();
 
             relative.Children.Add(mainLabel,
                 Constraint.RelativeToParent((parent) => Design.DefPadding * 2),

@@ -23,7 +23,7 @@ namespace WelmeTo
             {
                 // Scale factor against a 640-wide mockup. For example, a 1080-wide display gives
                 // 1.6875, so a 100-unit mockup size becomes about 169.
-                return SettingProject.Device.Display.Width / 640;
+                return SettingProject.Device.Display.Width / 640f;
             }
         }
 

@@ -28,8 +28,7 @@ namespace WelmeTo
 
         public FigureBd GetItem(int id)
         {
-            // Ignores id and returns the first row.
-            return _database.Table<FigureBd>().FirstOrDefault();
+            return _database.Table<FigureBd>().FirstOrDefault(t => t.Id == id);
         }
 
         public void ClearItems()

@@ -48,13 +48,10 @@ namespace WelmeTo
                 _cancelToken = new CancellationTokenSource(Timeout);
                 
                 var responce = "";
-                // The token only stops the task before it starts. Once the service call is
-                // running, Wait blocks the caller until it returns, so the five-second limit does
-                // not cut a slow request short.
-                Task.Run(() => { responce = _service.GetUserProfile(guid); }, _cancelToken.Token).Wait();
+                // After five seconds the token stops the task before it starts, or ends the wait
+                // for a running call; the cancelled wait throws and the caller gets null.
+                Task.Run(() => { responce = _service.GetUserProfile(guid); }, _cancelToken.Token).Wait(_cancelToken.Token);
 
-                // If the task was cancelled before it ran, responce stays empty and deserializing
-                // it throws or yields null, which the catch blocks below turn into a null return.
                 var myData = SotialLoginPage.Serializer.Deserialize<ProfileDeserialize>(responce);
                 if (myData.Success)
                 {
@@ -87,7 +84,7 @@ namespace WelmeTo
                 _cancelToken = new CancellationTokenSource(Timeout);
 
                 var responce = "";
-                Task.Run(() => { responce = _service.AddNewDevice(guid); }, _cancelToken.Token).Wait();
+                Task.Run(() => { responce = _service.AddNewDevice(guid); }, _cancelToken.Token).Wait(_cancelToken.Token);
 
                 var myData = SotialLoginPage.Serializer.Deserialize<AllMastHaveDeserialize>(responce);
                 if (myData.Success)
@@ -122,7 +119,7 @@ namespace WelmeTo
                     {
                         responce = _service.SetUserProfile(guid, name, secondName, birthday, email, closesSize, braSize,
                             pantsSize);
-                    }, _cancelToken.Token).Wait();
+                    }, _cancelToken.Token).Wait(_cancelToken.Token);
 
                 var myData = SotialLoginPage.Serializer.Deserialize<AllMastHaveDeserialize>(responce);
 
@@ -152,7 +149,7 @@ namespace WelmeTo
                 _cancelToken = new CancellationTokenSource(Timeout);
 
                 var responce = "";
-                Task.Run(() => { responce = _service.SetUserPhoto(guid, photo); }, _cancelToken.Token).Wait();
+                Task.Run(() => { responce = _service.SetUserPhoto(guid, photo); }, _cancelToken.Token).Wait(_cancelToken.Token);
 
                 var myData = SotialLoginPage.Serializer.Deserialize<AllMastHaveDeserialize>(responce);
 
@@ -180,7 +177,7 @@ namespace WelmeTo
                 _cancelToken = new CancellationTokenSource(Timeout);
 
                 var responce = "";
-                Task.Run(() => { responce = _service.AddProductToFavorites(guid, prodId); }, _cancelToken.Token).Wait();
+                Task.Run(() => { responce = _service.AddProductToFavorites(guid, prodId); }, _cancelToken.Token).Wait(_cancelToken.Token);
 
                 var myData = SotialLoginPage.Serializer.Deserialize<AllMastHaveDeserialize>(responce);
 
@@ -208,7 +205,7 @@ namespace WelmeTo
                 _cancelToken = new CancellationTokenSource(Timeout);
 
                 var responce = "";
-                Task.Run(() => { responce = _service.DeleteProductFromFavorites(guid, prodId); }, _cancelToken.Token).Wait();
+                Task.Run(() => { responce = _service.DeleteProductFromFavorites(guid, prodId); }, _cancelToken.Token).Wait(_cancelToken.Token);
 
                 var myData = SotialLoginPage.Serializer.Deserialize<AllMastHaveDeserialize>(responce);
 
@@ -235,7 +232,7 @@ namespace WelmeTo
             {
                 _cancelToken = new CancellationTokenSource(Timeout);
                 var responce = "";
-                Task.Run(() => { responce = DependencyService.Get<IWelmeToService>().GetFavoriteProducts(guid); }, _cancelToken.Token).Wait();
+                Task.Run(() => { responce = DependencyService.Get<IWelmeToService>().GetFavoriteProducts(guid); }, _cancelToken.Token).Wait(_cancelToken.Token);
 
                 var myData = SotialLoginPage.Serializer.Deserialize<DeserializeProductCart>(responce);
 
@@ -262,6 +259,7 @@ namespace WelmeTo
             }
             catch (Exception ex)
             {
+                OnErrorEvent(ex.ToString());
             }
         }
 
@@ -393,8 +391,9 @@ namespace WelmeTo
         {
             try
             {
-                var foo = DependencyService.Get<IWelmeToService>()
-                    .SotialAuthorization(name, sotialType + sotialId);
+                // The call runs off the caller's thread, so the UI is not held while it waits.
+                var foo = await Task.Run(() => DependencyService.Get<IWelmeToService>()
+                    .SotialAuthorization(name, sotialType + sotialId));
                 var result = Serializer.Deserialize<DeserializeSotialAuth>(foo);
                 if (result.Success)
                 {
@@ -402,11 +401,12 @@ namespace WelmeTo
                 }
                 Device.BeginInvokeOnMainThread(() => { OnErrorEvent(result.ErrorReason); });
                 // An empty string, never null, means failure, whether the server refused or an
-                // exception was thrown.
+                // exception was thrown; both are reported.
                 return "";
             }
             catch (Exception ex)
             {
+                OnErrorEvent(ex.ToString());
                 return "";
             }
         }
@@ -461,6 +461,7 @@ namespace WelmeTo
             }
             catch (Exception ex)
             {
+                OnErrorEvent(ex.ToString());
                 return "";
             }
         }
@@ -547,12 +548,12 @@ namespace WelmeTo
             try
             {
                 // Upload gets twenty seconds instead of the default because two photos are sent in
-                // one request; the token still only prevents the start, not a running upload.
+                // one request; after that the token ends the wait, as for the calls above.
                 _cancelToken = new CancellationTokenSource(20000);
                 var responce = "";
                 // The user id is read from the shared session state when the task runs, not passed
                 // in, so it must already be set by sign-in.
-                Task.Run(() => { responce = DependencyService.Get<IWelmeToService>().SendFotos(UserInformation.UserGuid, foto1, foto2, partnerId, photosGuid); }, _cancelToken.Token).Wait();
+                Task.Run(() => { responce = DependencyService.Get<IWelmeToService>().SendFotos(UserInformation.UserGuid, foto1, foto2, partnerId, photosGuid); }, _cancelToken.Token).Wait(_cancelToken.Token);
 
                 var result = Serializer.Deserialize<DeserializeSendFoto>(responce);
                 if (result.Success)

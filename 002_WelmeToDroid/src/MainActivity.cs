@@ -28,7 +28,7 @@ namespace WelmeTo.Droid
             resolverContainer.Register<IDisplay>(t => t.Resolve<IDevice>().Display);
             resolverContainer.Register<IDependencyContainer>(t => resolverContainer);
             resolverContainer.Register<IMediaPicker, MediaPicker>();
-            resolverContainer.Register<IJsonSerializer, IJsonSerializer>();
+            resolverContainer.Register<IJsonSerializer, XLabs.Serialization.JsonNET.JsonSerializer>();
 
             // Checks the device and manifest for push support before registering.
             GcmClient.CheckDevice(this);

@@ -17,6 +17,7 @@ namespace WelmeTo.Droid
 
                 var bitmap = BitmapFactory.DecodeByteArray (array, 0, array.Length);
                 bitmap.Compress (Bitmap.CompressFormat.Jpeg, 20/*quality*/, stream);
+                bitmap.Recycle ();
                 return stream.ToArray ();
 
             }

@@ -95,6 +95,20 @@ namespace WelmeTo.Pages
                 }
             }, Constraint.Constant(0), Constraint.Constant(0),
                 Constraint.RelativeToParent(parent => { return parent.Width; }), Constraint.Constant(60));
+            PropertyChangedEventHandler photoTaken = null;
+            photoTaken = (sender, e) =>
+            {
+                // Only a non-null PhotoImageSource counts as a taken photo.
+                if (e.PropertyName == "PhotoImageSource"&&camPhotoPanel.PhotoImageSource!=null)
+                {
+                    camPhotoPanel.PropertyChanged -= photoTaken;
+                    // The photo's image source is passed as the sender, so subscribers
+                    // must cast sender to get the picture.
+                    PhotoChanged?.Invoke(camPhotoPanel.PhotoImageSource,new PropertyChangedEventArgs("PhotoChanged"));
+                    // The page closes only after subscribers have had the photo.
+                    Main.ApplicationSetting.ClosePage(this);
+                }
+            };
             // Dark panel under the square preview area that holds the shutter button.
             var photoPanel = new RelativeLayout()
             {
@@ -110,24 +124,13 @@ namespace WelmeTo.Pages
            {
                new TapGestureRecognizer
                {
-                   // Every tap asks for a new photo and adds another PropertyChanged handler, so
-                   // after several taps one new photo can run the handler, and the close, more
-                   // than once.
+                   // Every tap asks for a new photo; the one handler below is subscribed again only
+                   // after it has been removed, so the first photo runs it, and the close, once.
                    Command = new Command(act =>
                    {
                        camPhotoPanel.NeedNewPhotoM();
-                       camPhotoPanel.PropertyChanged += (sender, e) =>
-                       {
-                           // Only a non-null PhotoImageSource counts as a taken photo.
-                           if (e.PropertyName == "PhotoImageSource"&&camPhotoPanel.PhotoImageSource!=null)
-                           {
-                               // The photo's image source is passed as the sender, so subscribers
-                               // must cast sender to get the picture.
-                               PhotoChanged?.Invoke(camPhotoPanel.PhotoImageSource,new PropertyChangedEventArgs("PhotoChanged"));
-                               // The page closes only after subscribers have had the photo.
-                               Main.ApplicationSetting.ClosePage(this);
-                           }
-                       };
+                       camPhotoPanel.PropertyChanged -= photoTaken;
+                       camPhotoPanel.PropertyChanged += photoTaken;
                    })
                }
            }

@@ -178,10 +178,11 @@ namespace WelmeTo.Pages
                     var collection = SettingProject.Service.GetFigures();
 
                     // The local figure table is emptied before refilling, so it mirrors the server
-                    // list rather than accumulating duplicates.
+                    // list rather than accumulating duplicates. A failed fetch (already reported
+                    // through ErrorEvent) leaves it empty.
                     App.FigureRepository.ClearItems();
 
-                    foreach (var figure in collection.CollectionFigure)
+                    foreach (var figure in (collection ?? new CollectionOfFigure()).CollectionFigure)
                     {
                         // Only figures whose image is a UriImageSource are stored, since the
                         // database keeps the image as a URI string.
@@ -206,7 +207,8 @@ namespace WelmeTo.Pages
                     Task.Run(() => { SettingProject.Service.AddNewDevice(ApplicationSetting.User.Guid); });
 
                     // The main screen is opened before this page is closed, so there is always a
-                    // page on the stack.
+                    // page on the stack. The closed page stops listening to later login changes.
+                    UserInformation.IsUserLoginChanged -= UserInformation_isUserLoginChanged;
                     ApplicationSetting.GoToPage(new ClientView());
                     ApplicationSetting.ClosePage(this);
 

@@ -43,15 +43,24 @@ namespace WelmeTo.Pages
         }
 
         /// <summary>
-        /// An exception from the locator, such as a timeout or denied permission, is not caught
-        /// here, because this method is async void.
+        /// An exception from the locator, such as a timeout or denied permission, is caught here,
+        /// because this method is async void; the map then stays where it is.
         /// </summary>
         public async void GetLoc()
         {
             var locatorL = CrossGeolocator.Current;
             // Asks for an accuracy of 50, with up to 10 seconds (10000 ms) to wait for a fix.
             locatorL.DesiredAccuracy = 50;
-            var positionL = await locatorL.GetPositionAsync(timeoutMilliseconds: 10000);
+            Geolocator.Plugin.Abstractions.Position positionL;
+            try
+            {
+                positionL = await locatorL.GetPositionAsync(timeoutMilliseconds: 10000);
+            }
+            catch (System.Exception)
+            {
+                SettingProject.CreateToast("Ошибка", "Не удалось определить местоположение", Toasts.Forms.Plugin.Abstractions.ToastNotificationType.Error);
+                return;
+            }
             var location = positionL;
             _mainMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(location.Latitude, location.Longitude), Distance.FromMiles(0.3)));
         }

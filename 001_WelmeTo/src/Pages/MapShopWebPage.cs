@@ -7,6 +7,8 @@ namespace WelmeTo.Pages
 {
     public class MapShopWebPage : BasePage
     {
+        private bool _isNavigated;
+
         /// <summary>
         /// Shows a store map web page under a 60-unit action bar with a back command, with a
         /// spinner while it loads.
@@ -20,8 +22,13 @@ namespace WelmeTo.Pages
             {
                 Source = source,
             };
-            // The spinner is only cleared from here, on the first property change after which the
-            // view reports CanGoBack.
+            // The spinner is cleared once the view has loaded a page, or on a property change
+            // after which it reports CanGoBack.
+            webView.Navigated += (sender, e) =>
+            {
+                _isNavigated = true;
+                IsLoading = false;
+            };
             webView.PropertyChanged += webView_PropertyChanged;
 
             Rl.Children.Add(webView, Constraint.Constant(0), Constraint.Constant(60),
@@ -34,14 +41,12 @@ namespace WelmeTo.Pages
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            // The spinner is turned on each time the page appears, not only the first time.
-            IsLoading = true;
+            // The spinner runs on appearing until the view has loaded its first page.
+            IsLoading = !_isNavigated;
         }
 
         void webView_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // A page that never sets CanGoBack, for example the first one loaded, leaves the
-            // spinner running.
             if ((sender as WebView).CanGoBack)
             {
                 IsLoading = false;

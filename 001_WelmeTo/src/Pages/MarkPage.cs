@@ -77,10 +77,12 @@ namespace WelmeTo.Pages
                     GetNewPhoto();
                 }
             }) });
-            // Child 0 reports only the first photo and needs no pick; the server reply is shown as
-            // a toast.
+            // Child 0 reports only the first photo and needs no pick, but a shown pair; the server
+            // reply is shown as a toast.
             _bottomActionBar.Children[0].GestureRecognizers.Add(new TapGestureRecognizer {Command = new Command(o =>
             {
+                if (_actualPhotos == null)
+                    return;
                 SettingProject.CreateToast(SettingProject.Service.AddNewComplain(_photoFirst), ToastNotificationType.Info);
                 SetEnabledAndVisible(false);
                 ClearSetting();

@@ -61,11 +61,12 @@ namespace WelmeTo.Pages
             base.OnAppearing();
             IsLoading = true;
             // The fetch and grid build run off the UI thread; only assigning the content and
-            // clearing the loading flag are marshalled back to the main thread.
+            // clearing the loading flag are marshalled back to the main thread. A failed fetch
+            // (already reported through ErrorEvent) leaves the page empty.
             Task.Run(async () =>
             {
                 var partners = SettingProject.Service.GetPartners();
-                var grid = GetImagesGrid(partners);
+                var grid = partners == null ? null : GetImagesGrid(partners);
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     _scrolling.Content = grid;

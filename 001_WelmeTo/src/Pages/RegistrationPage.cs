@@ -63,7 +63,7 @@ namespace WelmeTo.Pages
 
             _relative.Children.Add(
                 _password,
-                Constraint.RelativeToParent(parent => parent.X + Design.DefPadding * 2),
+                Constraint.RelativeToParent(parent => Design.DefPadding * 2),
                 Constraint.RelativeToView(textLabel, (parent, v) => v.Y + v.Height + Design.DefPadding * 2),
                 Constraint.RelativeToParent(parent => parent.Width - Design.DefPadding * 4));
 
@@ -127,15 +127,23 @@ namespace WelmeTo.Pages
 
         private void Entry_Clicked(object sender, EventArgs e)
         {
-            // IsLoading is cleared on the main thread after the call returns, whether or not a
-            // guid came back.
+            // IsLoading is cleared on the main thread after the call returns or throws, whether or
+            // not a guid came back.
             this.IsLoading = true;
             System.Threading.Tasks.Task.Run(async () =>
             {
                 string userGuid = null;
-                userGuid = await SettingProject.Service.AuthorizeWithPhone(
-                    UserInformation.Phone.Remove(0, 3).Replace(" ", ""),
-                    _password.Text);
+                try
+                {
+                    userGuid = await SettingProject.Service.AuthorizeWithPhone(
+                        UserInformation.Phone.Remove(0, 3).Replace(" ", ""),
+                        _password.Text);
+                }
+                catch (Exception)
+                {
+                    // The guid stays null, so the callback below only clears IsLoading.
+                    SettingProject.CreateToast("Ошибка", "Не удалось войти", Toasts.Forms.Plugin.Abstractions.ToastNotificationType.Error);
+                }
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -159,10 +167,11 @@ namespace WelmeTo.Pages
                             var temp = SettingProject.Service.GetFigures();
 
                             // Local figures are cleared before the server list is written, so the
-                            // store holds only this account's figures without duplicates.
+                            // store holds only this account's figures without duplicates. A failed
+                            // fetch (already reported through ErrorEvent) leaves it empty.
                             App.FigureRepository.ClearItems();
 
-                            foreach (var item in temp.CollectionFigure)
+                            foreach (var item in (temp ?? new CollectionOfFigure()).CollectionFigure)
                             {
                                 // Each server figure's ImageSource must be a UriImageSource.
                                 // Otherwise the as-cast yields null and reading Uri throws.

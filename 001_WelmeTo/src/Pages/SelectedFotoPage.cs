@@ -92,7 +92,7 @@ namespace WelmeTo.Pages
 
             // Offers are fetched off the UI thread and the grid is added on the main thread, below
             // the label. A null result adds nothing. The grid's column widths are taken from the
-            // page Width at that moment.
+            // page Width, so before the first layout (Width still -1) the grid waits for it.
             Task.Run(() =>
             {
                 var collection = SettingProject.Service
@@ -102,8 +102,17 @@ namespace WelmeTo.Pages
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        var grid = CreateGrid(collection);
-                        _stack.Children.Add(grid);
+                        EventHandler addGrid = null;
+                        addGrid = (sender, e) =>
+                        {
+                            if (Width <= 0)
+                                return;
+                            SizeChanged -= addGrid;
+                            var grid = CreateGrid(collection);
+                            _stack.Children.Add(grid);
+                        };
+                        SizeChanged += addGrid;
+                        addGrid(this, EventArgs.Empty);
                     });
 
                 }
@@ -161,7 +170,10 @@ namespace WelmeTo.Pages
             // from the scroll height below.
             _image.WidthRequest = Width;
             _image.HeightRequest = Height - 143;
-            // The scroll starts below the 60-high top bar.
+            // The scroll starts below the 60-high top bar; it is added on the first appearance
+            // only.
+            if (_scroll.Parent != null)
+                return;
             Rl.Children.Add(_scroll,
                 Constraint.RelativeToParent(parent => 0),
                 Constraint.Constant(60),

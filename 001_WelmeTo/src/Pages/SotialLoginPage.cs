@@ -50,16 +50,16 @@ namespace WelmeTo.Pages {
 			// https.
 			if(e.Url.StartsWith("http://oauth.vk.com/blank.html") || e.Url.StartsWith("https://oauth.vk.com/blank.html"))
 			{
-				// Keeps everything after the first '=' up to the next '=', so a URL with no '='
-				// throws here.
-				var code = e.Url.Split('=')[1];
-				UserInformation.Sotial.CodeVk = code;
+				// A redirect without a code (access denied) closes the page and signs nobody in.
+				var code = CodeFromUrl(e.Url);
+				if(code != null)
+					UserInformation.Sotial.CodeVk = code;
 				// The page at the bottom of the navigation stack is marked as loading before this
 				// page closes. If that page is not a BasePage, this page stays open.
 				var basePage = Main.ApplicationSetting.MainPage.Navigation.NavigationStack[0] as BasePage;
 				if(basePage != null)
 				{
-					basePage.IsLoading = true;
+					basePage.IsLoading = code != null;
 					Main.ApplicationSetting.ClosePage(this);
 				}
 			}
@@ -68,17 +68,31 @@ namespace WelmeTo.Pages {
 		private void webView_Navigated_Facebook(object sender, WebNavigatedEventArgs e) {
 			if(e.Url.StartsWith("http://www.facebook.com/connect/login_success") || e.Url.StartsWith("https://www.facebook.com/connect/login_success"))
 			{
-				// The code is the text between the first '=' and the next '&'. For
-				// "...?code=abc&x=1" this stores "abc".
-				var code = e.Url.Split('=')[1].Split('&')[0];
-				UserInformation.Sotial.CodeFb = code;
+				// For "...?code=abc#access_token=t" this stores "abc"; an error redirect has no code.
+				var code = CodeFromUrl(e.Url);
+				if(code != null)
+					UserInformation.Sotial.CodeFb = code;
 				var basePage = Main.ApplicationSetting.MainPage.Navigation.NavigationStack[0] as BasePage;
 				if(basePage != null)
 				{
-					basePage.IsLoading = true;
+					basePage.IsLoading = code != null;
 					Main.ApplicationSetting.ClosePage(this);
 				}
 			}
+		}
+
+		/// <summary>
+		/// The value of the redirect's code parameter, in its query or its fragment; null when there
+		/// is none.
+		/// </summary>
+		private static string CodeFromUrl(string url)
+		{
+			foreach(var parameter in url.Split('?', '#', '&'))
+			{
+				if(parameter.StartsWith("code="))
+					return parameter.Substring(5);
+			}
+			return null;
 		}
 
 		/// <summary>

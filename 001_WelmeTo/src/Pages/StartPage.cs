@@ -106,15 +106,15 @@ namespace WelmeTo.Pages
         }
 
         /// <summary>
-        /// Two independent background tasks run here: one restores the session, the other drives
-        /// the progress animation and the final navigation.
+        /// Two background tasks run here: one restores the session, the other drives the progress
+        /// animation and, once both are done, the final navigation.
         /// </summary>
         private void StartLoading()
         {
             bool canGoToClientPage = false;
            
 
-           Task.Run(() =>
+           var signIn = Task.Run(() =>
             {
                 // Only the row at index 0 is read as the saved user.
                 var user = App.UserRepository.GetItem(0);
@@ -179,20 +179,23 @@ namespace WelmeTo.Pages
                 for (int i = 0; i < 101; i++)
                 {
                     // UI properties are changed on the main thread because this loop runs on a
-                    // worker task.
+                    // worker task; each step keeps its own percentage.
+                    var percent = i;
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                     {
-                        _pircient.Text = i + "%";
-                        // Each step adds 1% of the page width. With a width of 360, each step adds
-                        // 3.6, and 101 steps add 363.6.
-                        _yellowRelative.WidthRequest += Rl.Width / 100;
+                        _pircient.Text = percent + "%";
+                        // The bar is percent % of the page width, so 100 % fills it exactly; before
+                        // the first layout (width -1) it stays empty.
+                        _yellowRelative.WidthRequest = Math.Max(0, Rl.Width) * percent / 100;
                         Rl.ForceLayout();
                     });
                     await Task.Delay(55);
                 }
+                // The value is read once the animation has ended and sign-in has finished, however
+                // long the server takes; an exception there leaves the flag as it stood.
+                await Task.WhenAny(signIn);
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                 {
-                    // The value is read when the animation ends, not when sign-in finishes.
                     if (canGoToClientPage)
                     {
                         // The next page is pushed before this one is closed, so the navigation

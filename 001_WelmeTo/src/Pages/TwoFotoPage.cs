@@ -78,6 +78,13 @@ namespace WelmeTo.Pages
                 BackgroundColor = MyColor.White,
                 Opacity = 0.75
             };
+            // The white overlay covers the bottom bar, so the upload cannot start until
+            // OnAppearing removes it once both photos exist.
+            Rl.Children.Add(_whiteRelativeEnabled,
+                Constraint.Constant(0),
+                Constraint.RelativeToParent(parent => parent.Height - 58.5),
+                Constraint.RelativeToParent(parent => parent.Width),
+                Constraint.RelativeToParent(parent => 58.5));
             // The two slots split the width with a 3-unit gap: on a 360-wide screen each is 178.5
             // wide, the second starting at 181.5. Their height is what remains after 82.5 at the
             // top and the bottom bar's height.
@@ -113,13 +120,15 @@ namespace WelmeTo.Pages
 
             if (SettingProject.Foto2 != null)
             {
+                if (_image2 != null)
+                    _relativeFoto2.Children.Remove(_image2);
                 _image2 = new Image
                 {
                     Source = SettingProject.Foto2,
                     Aspect = Aspect.AspectFit
                 };
-                // A fresh Image is added on every appearance while a photo is set, so repeated
-                // returns stack images in the same slot.
+                // The Image of an earlier appearance is replaced, so repeated returns keep one
+                // image in the slot.
                 _relativeFoto2.Children.Add(_image2,
                     Constraint.RelativeToParent(parent => 0),
                     Constraint.RelativeToParent(parent => 0),
@@ -129,6 +138,8 @@ namespace WelmeTo.Pages
             }
             if (SettingProject.Foto1 != null)
             {
+                if (_image1 != null)
+                    _relativeFoto1.Children.Remove(_image1);
                 _image1 = new Image
                 {
                     Source = SettingProject.Foto1,

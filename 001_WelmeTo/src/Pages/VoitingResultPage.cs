@@ -234,7 +234,7 @@ namespace WelmeTo.Pages
                         ((v.Width / 2)) - (_heartImageOne.Width / 2)),
                 Constraint.RelativeToView(_relativeFoto1,
                     (parent, v) =>
-                        ((v.Height / 2)) - (_heartImageOne.Height / 2)));
+                        ((v.Y + v.Height / 2)) - (_heartImageOne.Height / 2)));
 
             _heartImageTwo = new Image { Aspect = Aspect.Fill };
             _heartImageTwo.SizeChanged += heartImage_SizeChanged;
@@ -273,14 +273,15 @@ namespace WelmeTo.Pages
             }
 
             // The second photo begins at the middle of the page, so its X is added to centre the
-            // heart; the first photo starts at 0 and needs no offset.
+            // heart; the first photo starts at 0 and needs no X offset. Both start below the top
+            // bar, so their Y is added.
             Rl.Children.Add(_heartImageTwo,
                 Constraint.RelativeToView(_relativeFoto2,
                     (parent, v) =>
                         ((v.X + v.Width / 2)) - (_heartImageTwo.Width / 2)),
                 Constraint.RelativeToView(_relativeFoto2,
                     (parent, v) =>
-                        ((v.Height / 2)) - (_heartImageTwo.Height / 2)));
+                        ((v.Y + v.Height / 2)) - (_heartImageTwo.Height / 2)));
 
             // Both labels sit 5 below the heart of the winning photo; the bigger heart belongs to
             // the higher percentage, so the labels clear both hearts. For example, with the first

@@ -251,12 +251,27 @@ namespace WelmeTo.Pages
             // page repeats the lookup.
             Task.Run(async () =>
             {
-                var shop = await GetShop();
+                Shop shop = null;
+                try
+                {
+                    shop = await GetShop();
+                }
+                catch (Exception)
+                {
+                    // No position: permission denied or no fix in time.
+                    SettingProject.CreateToast("Ошибка", "Не удалось определить местоположение", Toasts.Forms.Plugin.Abstractions.ToastNotificationType.Error);
+                }
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    // _shop is assigned only here, so FindWay depends on this having run; the
-                    // bottom bar stays tappable before it does.
+                    // _shop is assigned only here, so FindWay does nothing until a lookup has
+                    // succeeded. A failed one (the server's error is already reported) leaves the
+                    // details hidden.
                     _shop = shop;
+                    if (_shop == null)
+                    {
+                        IsLoading = false;
+                        return;
+                    }
                     _address.Text = _shop.Address;
 
 
@@ -301,6 +316,8 @@ namespace WelmeTo.Pages
         }
         public void FindWay()
         {
+            if (_shop == null)
+                return;
             Uri uri;
             // Android builds a route with both start and destination; other platforms pass only
             // the destination, leaving the start to the maps service.

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -8,6 +9,7 @@ namespace WelmeTo.ViewModels
     public abstract class BaseViewModel:INotifyPropertyChanged
     {
         bool _isInitialize;
+        bool _isInitializing;
         bool _isActivityIndicatorRuning;
 
         public abstract void InitilizeFunc(object obj = null);
@@ -56,21 +58,36 @@ namespace WelmeTo.ViewModels
 
         public void Initialize(object obj = null)
         {
-            // IsInitialize turns true only after InitilizeFunc returns, so a call made while setup
-            // still runs also passes this check.
-            if(!IsInitialize)
+            // IsInitialize turns true only after InitilizeFunc returns, so _isInitializing keeps a
+            // call made while setup still runs from starting it again.
+            if(!IsInitialize && !_isInitializing)
             {
+                _isInitializing = true;
                 // InitilizeFunc runs on a thread-pool thread, while property changes are queued to
                 // the main thread for bound views.
                 Task.Run(() =>
                 {
                     Device.BeginInvokeOnMainThread(() => StartLoading());
-                    // If this throws, the block below never runs: IsInitialize stays false and the
-                    // indicator stays on.
-                    InitilizeFunc(obj);
+                    try
+                    {
+                        InitilizeFunc(obj);
+                    }
+                    catch (Exception)
+                    {
+                        // IsInitialize stays false, so the next call tries again; the indicator
+                        // stops and the failure is shown.
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            _isInitializing = false;
+                            StopLoading();
+                        });
+                        SettingProject.CreateToast("Ошибка", "Не удалось загрузить данные", Toasts.Forms.Plugin.Abstractions.ToastNotificationType.Error);
+                        return;
+                    }
                     Device.BeginInvokeOnMainThread(() => 
                     {
                         IsInitialize = true;
+                        _isInitializing = false;
                         StopLoading();
                     }
                     );

@@ -30,8 +30,8 @@ namespace WelmeTo.ViewModels
                 {
                     var tempCollection = new ObservableCollection<ForListCatalogData[]>();
 
-                    // With an odd count the last product is left out, e.g. 7 products give 3 rows
-                    // of 2.
+                    // Rows of 2; with an odd count the last product gets a row of its own, e.g. 7
+                    // products give 3 rows of 2 and one of 1.
                     var i = catalog.Count % 2 > 0 ? 1 : 0;
                     for (int j = 0; j < catalog.Count - i; j = j + 2)
                     {
@@ -44,6 +44,15 @@ namespace WelmeTo.ViewModels
                                 catalog[j + 1].inFavorites, catalog[j + 1].title,_widht)
                        }
                         );
+                    }
+                    if (i > 0)
+                    {
+                        var last = catalog[catalog.Count - 1];
+                        tempCollection.Add(new[]
+                        {
+                            new ForListCatalogData(last.path, (int) last.price, last.productId,
+                                last.inFavorites, last.title, _widht)
+                        });
                     }
 
                     // The whole collection is replaced at once, so the list sees a single change.

@@ -62,12 +62,13 @@ namespace WelmeTo.ViewModels
         private void LoadImagesList()
         {
             LoadingList = true;
+            // The tab is read when the load starts; a tab switch during the build starts a second
+            // load, and a load for a tab no longer shown is dropped on the main thread.
+            var isSelectedImages = IsSelectedImages;
             Task.Run(() =>
             {
                 ObservableCollection<ImageClass> tempCollection = new ObservableCollection<ImageClass>();
-                // IsSelectedImages is read on the worker thread; a tab switch during the build
-                // starts a second load, and the last one to reach the main thread wins.
-                if (IsSelectedImages)
+                if (isSelectedImages)
                 {
                     // Each figure becomes a rated item; a figure whose ImageSource is not an
                     // absolute URI makes the Uri constructor throw inside the task and the list
@@ -103,6 +104,8 @@ namespace WelmeTo.ViewModels
                 }
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    if (isSelectedImages != IsSelectedImages)
+                        return;
                     CoollectionImage = tempCollection;
                     LoadingList = false;
                 });
@@ -336,21 +339,22 @@ namespace WelmeTo.ViewModels
                             }
                         }
 
-                        // The background loop reads ListIdsForDelete and IsSelectedImages when it
-                        // runs, not when the command fired, so a tab switch in between replaces
-                        // both.
+                        // The background loop uses the list and the tab as they were when the
+                        // command fired, so a tab switch in between changes neither.
+                        var ids = ListIdsForDelete;
+                        var isSelectedImages = IsSelectedImages;
                         Task.Run(() =>
                         {
-                            if (IsSelectedImages)
+                            if (isSelectedImages)
                             {
-                                foreach (int item in ListIdsForDelete)
+                                foreach (int item in ids)
                                 {
                                     SettingProject.Service.DeleteFigure(ApplicationSetting.User.Guid, item);
                                 }
                             }
                             else
                             {
-                                foreach (int item in ListIdsForDelete)
+                                foreach (int item in ids)
                                 {
                                     SettingProject.Service.DeleteProductFromFavorites(ApplicationSetting.User.Guid, item);
                                 }

@@ -1,6 +1,7 @@
 using WelmeTo.Main;
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -42,9 +43,9 @@ namespace WelmeTo.ViewModels
             // shown.
             if (ApplicationSetting.User != null && !string.IsNullOrEmpty(ApplicationSetting.User.Guid))
             {
-                // Only the first entry of data is used; a null response yields null here, but an
-                // empty data array throws.
-                ProfileDeserializeData info = SettingProject.Service.GetUserProfile(ApplicationSetting.User.Guid)?.data[0];
+                // Only the first entry of data is used; a null response, or a missing or empty data
+                // array, yields null here.
+                ProfileDeserializeData info = SettingProject.Service.GetUserProfile(ApplicationSetting.User.Guid)?.data?.FirstOrDefault();
                 if (info != null)
                 {
                     // Email is not copied from the server reply, so the locally stored one stays.
@@ -213,9 +214,9 @@ namespace WelmeTo.ViewModels
                     {
                         // Reads ApplicationSetting.User, which is the same object just edited
                         // above, so the values match what was saved.
-                        if (!SettingProject.Service.SetUserProfile(ApplicationSetting.User.Guid, ApplicationSetting.User.Name, ApplicationSetting.User.FamaliName, ApplicationSetting.User.Birthday,
+                        if (SettingProject.Service.SetUserProfile(ApplicationSetting.User.Guid, ApplicationSetting.User.Name, ApplicationSetting.User.FamaliName, ApplicationSetting.User.Birthday,
                          ApplicationSetting.User.Email, ApplicationSetting.User.ClosesSize, ApplicationSetting.User.BraSize,
-                         ApplicationSetting.User.PantsSize).Success)
+                         ApplicationSetting.User.PantsSize)?.Success != true)
                         {
                             Device.BeginInvokeOnMainThread(() =>
                               {
@@ -252,12 +253,12 @@ namespace WelmeTo.ViewModels
                             {
                                 using (Stream stream = photo.GetStream())
                                 {
-                                    // One Read call is assumed to fill the buffer; the whole image
-                                    // is then sent as Base64 text.
+                                    // The buffer is read until it is full; the whole image is then
+                                    // sent as Base64 text.
                                     byte[] bytes = new byte[stream.Length];
-                                    stream.Read(bytes, 0, bytes.Length);
+                                    stream.ReadExactly(bytes, 0, bytes.Length);
                                     string bytePhotoData = Convert.ToBase64String(bytes);
-                                    if (!SettingProject.Service.SetUserPhoto(ApplicationSetting.User.Guid, bytePhotoData).Success)
+                                    if (SettingProject.Service.SetUserPhoto(ApplicationSetting.User.Guid, bytePhotoData)?.Success != true)
                                     {
                                         Device.BeginInvokeOnMainThread(() =>
                                         {

@@ -108,9 +108,9 @@ namespace WelmeTo.ViewModels
                                     // The stream is rewound because saving the capture may leave
                                     // it at the end, which would give an empty image.
                                     mediaFile.Source.Position = 0;
-                                        // The lambda returns the same stream each time, so the
-                                        // image can be read from it only once.
-                                        FirstImageSource = ImageSource.FromStream(() => mediaFile.Source);
+                                        // A fresh stream of the saved capture is opened each time
+                                        // the image loads.
+                                        FirstImageSource = ImageSource.FromStream(() => File.OpenRead(mediaFile.Path));
                                         FirstImagePath = mediaFile.Path;
                                 }
                             }
@@ -132,7 +132,7 @@ namespace WelmeTo.ViewModels
                     }
                     catch (Exception ex)
                     {
-
+                        SettingProject.CreateToast("Ошибка", "Не удалось добавить фотографию", Toasts.Forms.Plugin.Abstractions.ToastNotificationType.Error);
                     }
                 });
             }
@@ -167,7 +167,7 @@ namespace WelmeTo.ViewModels
                                 if(mediaFile?.Source != null)
                                 {
                                     mediaFile.Source.Position = 0;
-                                        SecondImageSource = ImageSource.FromStream(() => mediaFile.Source);
+                                        SecondImageSource = ImageSource.FromStream(() => File.OpenRead(mediaFile.Path));
                                         SecondImagePath = mediaFile.Path;
                                 }
                             }
@@ -188,7 +188,7 @@ namespace WelmeTo.ViewModels
                     }
                     catch(Exception ex)
                     {
-
+                        SettingProject.CreateToast("Ошибка", "Не удалось добавить фотографию", Toasts.Forms.Plugin.Abstractions.ToastNotificationType.Error);
                     }
                 });
             }
