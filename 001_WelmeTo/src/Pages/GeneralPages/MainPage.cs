@@ -34,16 +34,15 @@ namespace WelmeTo.Pages.GeneralPages
         {
             try
             {
-                // The page is built inside the command, so a failing constructor throws in the
-                // async lambda after the first await point is reached only by the push; the
-                // surrounding catch only sees errors raised before the lambda's first await.
-                var command = new Command<Type>(async (pageType) =>
+                // The page is built inside the command, which runs at once, so a failing
+                // constructor throws into the surrounding catch; the push is not awaited.
+                var command = new Command<Type>((pageType) =>
                 {
                     // sett is passed as the single constructor argument, so pageType needs a
                     // public constructor taking one argument of sett's type and must derive from
                     // BasePage.
                     var page = (BasePage)Activator.CreateInstance(pageType, sett);
-                    await Navigation.PushAsync(page, true);
+                    Navigation.PushAsync(page, true);
                 });
                 command.Execute(_pageType);
             }
@@ -56,12 +55,12 @@ namespace WelmeTo.Pages.GeneralPages
         {
             try
             {
-                var command = new Command<Type>(async (pageType) =>
+                var command = new Command<Type>((pageType) =>
                     {
                         // Needs a constructor taking exactly three arguments matching sett1, sett2
                         // and sett3.
                         var page = (BasePage)Activator.CreateInstance(pageType, sett1, sett2, sett3);
-                        await Navigation.PushAsync(page, true);
+                        Navigation.PushAsync(page, true);
                     });
                 command.Execute(_pageType);
             }
@@ -74,11 +73,11 @@ namespace WelmeTo.Pages.GeneralPages
         {
             try
             {
-                var command = new Command<Type>(async (pageType) =>
+                var command = new Command<Type>((pageType) =>
                     {
                         // Needs a public parameterless constructor.
                         var page = (BasePage)Activator.CreateInstance(pageType);
-                        await Navigation.PushAsync(page, true);
+                        Navigation.PushAsync(page, true);
                     });
                 command.Execute(_pageType);
             }
