@@ -63,6 +63,7 @@ namespace WelmeTo.Tests
             Assert.IsType<MenuView>(Phone.TopPage);
             Tap("Партнеры");
             WaitForPage<PartnerPage>();
+            WaitFor(() => !Phone.Screen().Contains("(time)"));
 
             Assert.DoesNotContain("[Оценить]", Screen);
             Tap("menu");
@@ -72,6 +73,7 @@ namespace WelmeTo.Tests
 
             Phone.Back();
             WaitForPage<PartnerPage>();
+            WaitFor(() => !Phone.Screen().Contains("(time)"));
             Tap("back");
             WaitForPage<ClientView>();
         }
