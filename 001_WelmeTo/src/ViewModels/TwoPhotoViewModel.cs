@@ -105,9 +105,6 @@ namespace WelmeTo.ViewModels
                                 MediaFile mediaFile = await SettingProject.Device.MediaPicker.TakePhotoAsync(options);
                                 if(mediaFile?.Source != null)
                                 {
-                                    // The stream is rewound because saving the capture may leave
-                                    // it at the end, which would give an empty image.
-                                    mediaFile.Source.Position = 0;
                                         // A fresh stream of the saved capture is opened each time
                                         // the image loads.
                                         FirstImageSource = ImageSource.FromStream(() => File.OpenRead(mediaFile.Path));
@@ -166,7 +163,6 @@ namespace WelmeTo.ViewModels
                                 MediaFile mediaFile = await SettingProject.Device.MediaPicker.TakePhotoAsync(options);
                                 if(mediaFile?.Source != null)
                                 {
-                                    mediaFile.Source.Position = 0;
                                         SecondImageSource = ImageSource.FromStream(() => File.OpenRead(mediaFile.Path));
                                         SecondImagePath = mediaFile.Path;
                                 }
