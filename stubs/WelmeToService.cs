@@ -1,6 +1,6 @@
 // Stand-in for the app's web service: it replaces the generated SOAP/web proxy class
 // WelmeTo.Droid.WelmeToService.WelmeToService that the Android project called, and answers in
-// process with the JSON replies the app reads (the shapes of 001_WelmeTo/src/Deserialize.cs).
+// process with the JSON replies the app reads (the shapes of WelmeTo/Deserialize.cs).
 // Fixed data (partners, shops, products, offers, tips) is read from WelmeToServiceData.json next to
 // this assembly. Mutable state is one JSON file <Personal>/WelmeToServer.json and photo files under
 // <Personal>/server/ (on Linux <Personal> is $HOME/Documents, the app's data folder, unless
