@@ -12,7 +12,7 @@ using ZXing.Common;
 namespace WelmeTo.Tests
 {
     /// <summary>
-    /// Profile, push, menus, about, server errors and the platform services (jobs 14, 17–21).
+    /// Profile, push, menus, about, server errors and the platform services.
     /// </summary>
     public class AppTests : AppTest
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace WelmeTo.Tests
 {
     /// <summary>
-    /// Looks: home, voting, the result, saved looks, publishing and rating others (jobs 5–11).
+    /// Looks: home, voting, the result, saved looks, publishing and rating others.
     /// </summary>
     public class LookTests : AppTest
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace WelmeTo.Tests
 {
     /// <summary>
-    /// The rules that the jobs rest on: the phone mask, the tie rule, the local stores and the
+    /// The rules that the app rests on: the phone mask, the tie rule, the local stores and the
     /// server wrapper's reading of refusals.
     /// </summary>
     public class RuleTests : AppTest

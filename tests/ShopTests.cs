@@ -5,7 +5,7 @@ using Xunit;
 namespace WelmeTo.Tests
 {
     /// <summary>
-    /// Catalogue, product card, partners' stores and the map (jobs 12, 13, 15, 22).
+    /// Catalogue, product card, partners' stores and the map.
     /// </summary>
     public class ShopTests : AppTest
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace WelmeTo.Tests
 {
     /// <summary>
-    /// Start, registration, sign-in and the welcome screen (jobs 1–4, 16).
+    /// Start, registration, sign-in and the welcome screen.
     /// </summary>
     public class SignInTests : AppTest
     {
