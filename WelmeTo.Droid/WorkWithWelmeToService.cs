@@ -113,9 +113,9 @@ namespace WelmeTo.Droid
             return service.newFollower(UserInformation.UserGuid);
         }
 
-        public string AddNewComplain(decimal photoId1)
+        public string AddNewComplain(decimal photoId)
         {
-            return service.addNewComplain(UserInformation.UserGuid, photoId1);
+            return service.addNewComplain(UserInformation.UserGuid, photoId);
         }
 
         public string AddNewFigure(decimal? shopId, decimal photoId, int voteResult)

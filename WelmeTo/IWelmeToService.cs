@@ -31,7 +31,7 @@ namespace WelmeTo
         string GetPartners();
         string IsFollower();
         string NewFollower();
-        string AddNewComplain(decimal photoId1);
+        string AddNewComplain(decimal photoId);
         /// <summary>
         /// shopId may be null; photoId is a decimal here but an int in the voting calls.
         /// </summary>

@@ -392,9 +392,9 @@ namespace WelmeTo
             try
             {
                 // The call runs off the caller's thread, so the UI is not held while it waits.
-                var foo = await Task.Run(() => DependencyService.Get<IWelmeToService>()
+                var strReturned = await Task.Run(() => DependencyService.Get<IWelmeToService>()
                     .SotialAuthorization(name, sotialType + sotialId));
-                var result = Serializer.Deserialize<DeserializeSotialAuth>(foo);
+                var result = Serializer.Deserialize<DeserializeSotialAuth>(strReturned);
                 if (result.Success)
                 {
                     return result.Data[0].Guid;
@@ -475,8 +475,8 @@ namespace WelmeTo
         {
             try
             {
-                var strMirrored = DependencyService.Get<IWelmeToService>().AuthorizeWithGuid(userGuid);
-                var result = Serializer.Deserialize<AllMastHaveDeserialize>(strMirrored);
+                var strReturned = DependencyService.Get<IWelmeToService>().AuthorizeWithGuid(userGuid);
+                var result = Serializer.Deserialize<AllMastHaveDeserialize>(strReturned);
                 if (!result.Success)
                 {
                     Device.BeginInvokeOnMainThread(() => { OnErrorEvent(result.ErrorReason); });
@@ -499,8 +499,8 @@ namespace WelmeTo
         {
             try
             {
-                var strMirrored = DependencyService.Get<IWelmeToService>().IsFollower();
-                var result = Serializer.Deserialize<DeserializeFollowed>(strMirrored);
+                var strReturned = DependencyService.Get<IWelmeToService>().IsFollower();
+                var result = Serializer.Deserialize<DeserializeFollowed>(strReturned);
                 if (!result.Success)
                 {
                     Device.BeginInvokeOnMainThread(() => { OnErrorEvent(result.ErrorReason); });
@@ -588,14 +588,14 @@ namespace WelmeTo
             {
                 // A null fotoIds throws here, is reported through ErrorEvent and gives a null
                 // result.
-                var foo = DependencyService.Get<IWelmeToService>().GetVotingResult(fotoIds.FirstPhotoId,
+                var strReturned = DependencyService.Get<IWelmeToService>().GetVotingResult(fotoIds.FirstPhotoId,
                     fotoIds.SecondPhotoId);
-                var result1 = Serializer.Deserialize<DeserializeVotingResult>(foo);
+                var myData = Serializer.Deserialize<DeserializeVotingResult>(strReturned);
 
                 // The Success flag is not checked; a failed reply with no data throws, is reported
                 // and returns null.
-                result.VotingFirstFoto = result1.Data[0].FirstPhotoPercent;
-                result.VotingSecondFoto = result1.Data[0].SecondPhotoPercent;
+                result.VotingFirstFoto = myData.Data[0].FirstPhotoPercent;
+                result.VotingSecondFoto = myData.Data[0].SecondPhotoPercent;
                 return result;
             }
             catch (Exception ex)
@@ -614,8 +614,8 @@ namespace WelmeTo
             try
             {
                 var actualPhotos = new List<ActualPhotos>();
-                var foo = DependencyService.Get<IWelmeToService>().GetActualPhotos();
-                var result = Serializer.Deserialize<DeserializeActualPhotos>(foo);
+                var strReturned = DependencyService.Get<IWelmeToService>().GetActualPhotos();
+                var result = Serializer.Deserialize<DeserializeActualPhotos>(strReturned);
 
                 if (result.Success)
                 {
@@ -647,14 +647,14 @@ namespace WelmeTo
         /// <summary>
         /// Жалоба
         /// </summary>
-        /// <param name="photoId1"></param>
+        /// <param name="photoId"></param>
         /// <returns></returns>
-        public string AddNewComplain(decimal photoId1)
+        public string AddNewComplain(decimal photoId)
         {
             try
             {
-                var foo = DependencyService.Get<IWelmeToService>().AddNewComplain(photoId1);
-                var result = Serializer.Deserialize<DeserializeComplain>(foo);
+                var strReturned = DependencyService.Get<IWelmeToService>().AddNewComplain(photoId);
+                var result = Serializer.Deserialize<DeserializeComplain>(strReturned);
                 if (!result.Success)
                 {
                     OnErrorEvent(result.ErrorReason);
@@ -682,9 +682,9 @@ namespace WelmeTo
         {
             try
             {
-                var foo = DependencyService.Get<IWelmeToService>().AddNewVote(firstFotoId, secondFotoId, voitedFirst,
+                var strReturned = DependencyService.Get<IWelmeToService>().AddNewVote(firstFotoId, secondFotoId, voitedFirst,
                     voitedSecond);
-                var result = Serializer.Deserialize<AllMastHaveDeserialize>(foo);
+                var result = Serializer.Deserialize<AllMastHaveDeserialize>(strReturned);
                 // A refused vote returns false without raising ErrorEvent, unlike most methods
                 // here.
                 return result.Success;
@@ -709,8 +709,8 @@ namespace WelmeTo
             {
                 var specialOffersList = new List<SpecialOffer>();
 
-                var foo = DependencyService.Get<IWelmeToService>().GetSpecialOffers(guid, photoId, shopId);
-                var result = Serializer.Deserialize<DeserializeSpecialOffers>(foo);
+                var strReturned = DependencyService.Get<IWelmeToService>().GetSpecialOffers(guid, photoId, shopId);
+                var result = Serializer.Deserialize<DeserializeSpecialOffers>(strReturned);
 
                 if (result.Success)
                 {
@@ -923,9 +923,9 @@ namespace WelmeTo
                     {
                         // Each bookmark image is built from a full URI to the photo host; a bad
                         // path throws, so one bad item discards the whole list.
-                        var neWfigure = new Figure(ImageSource.FromUri(new Uri(CreatePhotoPaht(figure.FilePath))),
+                        var newFigure = new Figure(ImageSource.FromUri(new Uri(CreatePhotoPaht(figure.FilePath))),
                             figure.Vote) {Id = (int) figure.Id};
-                        figureList.CollectionFigure.Add(neWfigure);
+                        figureList.CollectionFigure.Add(newFigure);
                     }
                     // The collection is created before the try but returned only on success; every
                     // failure path returns null.
