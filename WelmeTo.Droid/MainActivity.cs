@@ -33,7 +33,7 @@ namespace WelmeTo.Droid
             // Checks the device and manifest for push support before registering.
             GcmClient.CheckDevice(this);
             GcmClient.CheckManifest(this);
-            GcmClient.Register(this, new[] { "GCM_SENDER_ID" });
+            GcmClient.Register(this, PushHandlerBroadcastReceiver.SenderIds);
 
             // The resolver must be set before the shared App is loaded, because App may resolve
             // these services.

@@ -82,7 +82,7 @@ namespace WelmeTo.DesignFiles
                 }
                 else
                 {
-                    BackgroundColor = Color.FromHex("#F4C610");
+                    BackgroundColor = MyColor.Yellow;
                     // Same clearing as the delete branch, so switching back leaves only the camera
                     // image.
                     MainStackLayout.Children.Clear();

@@ -66,7 +66,7 @@ namespace WelmeTo.Pages
             // shutter panel, so they must change together.
             MainRelativeLayout.Children.Add(new StackLayout()
             {
-                BackgroundColor = Color.FromHex("#252525"),
+                BackgroundColor = MyColor.DarkGray,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Orientation = StackOrientation.Horizontal,
@@ -112,7 +112,7 @@ namespace WelmeTo.Pages
             // Dark panel under the square preview area that holds the shutter button.
             var photoPanel = new RelativeLayout()
             {
-                BackgroundColor = Color.FromHex("#252525"),
+                BackgroundColor = MyColor.DarkGray,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand
             };

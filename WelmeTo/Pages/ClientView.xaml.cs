@@ -167,7 +167,7 @@ namespace WelmeTo.Pages
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand,
-                    BackgroundColor = Color.FromRgb(244, 198, 16),
+                    BackgroundColor = MyColor.Yellow,
                     Opacity = 0
                 };
 
