@@ -32,8 +32,7 @@ namespace WelmeTo.Droid
             {
                 if (!string.IsNullOrEmpty(ApplicationSetting.User.Guid))
                 {
-                    var wwls = new WorkWithWelmeToService();
-                    wwls.AddNewDevice(ApplicationSetting.User.Guid);
+                    new WorkWithWelmeToService().AddNewDevice(ApplicationSetting.User.Guid);
                 }
             }
         }

@@ -65,10 +65,9 @@ namespace WelmeTo.Pages
             };
             // Price uses the default ToString for the current culture; the rouble suffix is
             // appended after a space.
-            string priceText = product.Price.ToString();
             _price = new PriceCardProductLabel()
             {
-                Text = priceText + " руб."
+                Text = product.Price.ToString() + " руб."
             };
             _description = new DescriptionCardProductLabel()
             {

@@ -155,9 +155,8 @@ namespace WelmeTo.Pages
             // an InvalidCastException.
             if ((bool) sender)
             {
-                var a = await SettingProject.Service.SotialAuthorization(UserInformation.Name,
+                UserInformation.UserGuid = await SettingProject.Service.SotialAuthorization(UserInformation.Name,
                     UserInformation.Sotial.SotialId, UserInformation.Sotial.UserTypeAuth);
-                UserInformation.UserGuid = a;
 
                 // A null or empty guid from the service means the social sign-in was rejected.
                 if (!string.IsNullOrEmpty(UserInformation.UserGuid))
@@ -293,7 +292,7 @@ namespace WelmeTo.Pages
 
             if (entryText[0] != '+' && entryText[0] != '8')
             {
-                return text = "";
+                return "";
             }
 
             // A "+" not followed by "7" is cut back to "+"; a single "+" also throws here because

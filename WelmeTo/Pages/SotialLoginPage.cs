@@ -20,7 +20,7 @@ namespace WelmeTo.Pages {
 		public SotialLoginPage(string sotial) : base(true) {
 
 			Rl.Children.Add(new ActionBar { IsBackCommand = true }, Constraint.RelativeToParent(parent => 0), Constraint.RelativeToParent(parent => 0), Constraint.RelativeToParent(parent => parent.Width), Constraint.RelativeToParent(parent => 60));
-			((RelativeLayout)((RelativeLayout) UpActionBar.Children[1]).Children[1]).IsVisible = false;
+			((RelativeLayout) UpActionBar.Children[1]).Children[1].IsVisible = false;
 			_webView = new WebView {
 				BackgroundColor = MyColor.Gray
 			};

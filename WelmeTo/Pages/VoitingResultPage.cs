@@ -119,8 +119,7 @@ namespace WelmeTo.Pages
 
             _relativeFoto1 = new RelativeLayout();
 
-            ImageSource des = ImageSource.FromFile(pathF);
-            _img1 = new Image {Source = des, Aspect = Aspect.AspectFit};
+            _img1 = new Image {Source = ImageSource.FromFile(pathF), Aspect = Aspect.AspectFit};
             _img1.SizeChanged += img1_SizeChanged;
 
             _relativeFoto1.Children.Add(_img1,
@@ -149,9 +148,7 @@ namespace WelmeTo.Pages
 
             _relativeFoto2 = new RelativeLayout();
 
-            ImageSource dess = ImageSource.FromFile(pathS);
-
-            _img2 = new Image { Aspect = Aspect.AspectFit, Source = dess };
+            _img2 = new Image { Aspect = Aspect.AspectFit, Source = ImageSource.FromFile(pathS) };
             _relativeFoto2.Children.Add(_img2,
                 Constraint.RelativeToParent(parent => 0),
                 Constraint.RelativeToParent(parent => 0),

@@ -75,7 +75,6 @@ namespace WelmeTo.ViewModels
                     // stays loading.
                     for (int i = 0; i < App.FigureRepository.Count; i++)
                     {
-                        var temp = App.FigureRepository.Figures[i];
                         tempCollection.Add(new ImageClass()
                         {
                             Source = ImageSource.FromUri(new System.Uri(App.FigureRepository.Figures[i].ImageSource)),

@@ -23,7 +23,6 @@ namespace WelmeTo.Pages.GeneralPages
 
         public void MyUpdate()
         {
-            var Cpage = this.CurrentPage;
         }
 
         public void ActionSettings()
