@@ -179,21 +179,21 @@ namespace WelmeTo
         /// </summary>
         public static StackLayout CreateMainLogo()
         {
-            var index = new StackLayout()
+            var logoLayout = new StackLayout()
             {
                 BackgroundColor = MyColor.Transparent, 
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
 
-            var mainButton = new Image
+            var logo = new Image
             {
                 Source = "logo",
                 Aspect = Aspect.AspectFit
             };
 
-            index.Children.Add(mainButton);
+            logoLayout.Children.Add(logo);
 
-            return index;
+            return logoLayout;
         }
 
         /// <summary>
@@ -584,7 +584,7 @@ namespace WelmeTo
                 BackgroundColor = MyColor.Yellow
             };
 
-            var complain = new ExtendedLabel()
+            var scan = new ExtendedLabel()
             {
                 Text = "Сканировать",
                 FontSize = 20,
@@ -594,9 +594,9 @@ namespace WelmeTo
                 YAlign = TextAlignment.Center,
             };
 
-            complain.SizeChanged += (sender, e) => relative.ForceLayout();
+            scan.SizeChanged += (sender, e) => relative.ForceLayout();
 
-            relative.Children.Add(complain,
+            relative.Children.Add(scan,
                                 Constraint.RelativeToParent((parent) => 0),
                                 Constraint.RelativeToParent((parent) => 0),
                                 Constraint.RelativeToParent((parent) => parent.Width),
@@ -616,14 +616,14 @@ namespace WelmeTo
                 BackgroundColor = MyColor.Yellow,
             };
 
-            var complain = new BottomMenuLabel()
+            var save = new BottomMenuLabel()
             {
                 Text = "Сохранить",
                 IsVisible = !isVatch
             };
 
-            complain.SizeChanged += (sender, e) => relative.ForceLayout();
-            complain.GestureRecognizers.Add(new TapGestureRecognizer());
+            save.SizeChanged += (sender, e) => relative.ForceLayout();
+            save.GestureRecognizers.Add(new TapGestureRecognizer());
 
             var shareRelative = new RelativeLayout()
             {
@@ -646,9 +646,9 @@ namespace WelmeTo
 
             // Centred in the left half (at a quarter of the width) and raised a quarter of its
             // height above true centre, matching the share icon.
-            relative.Children.Add(complain,
-                Constraint.RelativeToParent((parent) => parent.Width / 4 - complain.Width / 2),
-                Constraint.RelativeToParent((parent) => parent.Height / 2 - complain.Height * 3 / 4));
+            relative.Children.Add(save,
+                Constraint.RelativeToParent((parent) => parent.Width / 4 - save.Width / 2),
+                Constraint.RelativeToParent((parent) => parent.Height / 2 - save.Height * 3 / 4));
 
 
             relative.Children.Add(shareRelative,
@@ -677,17 +677,17 @@ namespace WelmeTo
                 BackgroundColor = MyColor.Yellow,
             };
 
-            var complain = new BottomMenuLabel()
+            var next = new BottomMenuLabel()
             {
                 Text = "Далее"
             };
 
-            complain.SizeChanged += (sender, e) => relative.ForceLayout();
+            next.SizeChanged += (sender, e) => relative.ForceLayout();
 
             // Like the save label, it sits a quarter of its height above the vertical centre.
-            relative.Children.Add(complain,
-                Constraint.RelativeToParent((parent) => parent.Width / 2 - complain.Width / 2),
-                Constraint.RelativeToParent((parent) => parent.Height / 2 - complain.Height * 3 / 4));
+            relative.Children.Add(next,
+                Constraint.RelativeToParent((parent) => parent.Width / 2 - next.Width / 2),
+                Constraint.RelativeToParent((parent) => parent.Height / 2 - next.Height * 3 / 4));
 
             return relative;
         }

@@ -38,10 +38,10 @@ namespace WelmeTo
         /// </summary>
         public void DeleteItemFromServerId(int serverId)
         {
-            var f = _database.Table<FavoriteProduct>().FirstOrDefault(t => t.ServerId == serverId);
-            if (f != null)
+            var result = _database.Table<FavoriteProduct>().FirstOrDefault(t => t.ServerId == serverId);
+            if (result != null)
             {
-                DeleteItem(f.Id);
+                DeleteItem(result.Id);
             }
         }
         public int DeleteItem(int id)

@@ -5,12 +5,12 @@ namespace WelmeTo
         private int _offerId;
         private System.Uri _path;
         private string _title;
-        public SpecialOffer(int id, string p, string t)
+        public SpecialOffer(int id, string path, string title)
         {
             OfferId = id;
-            // p is appended as it is, so it is expected without a leading slash.
-            Path = new System.Uri(SettingProject.ServerAddress+p);
-            Title = t;
+            // path is appended as it is, so it is expected without a leading slash.
+            Path = new System.Uri(SettingProject.ServerAddress+path);
+            Title = title;
         }
         /// <summary>
         /// ProductId and Price are not set by the constructor; whoever creates the offer fills them

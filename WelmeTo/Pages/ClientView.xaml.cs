@@ -192,12 +192,12 @@ namespace WelmeTo.Pages
                                 // no page opens.
                                 global::System.Threading.Tasks.Task.Run(() =>
                                 {
-                                    var temp = SettingProject.Service.GetProductCartByProductId(ApplicationSetting.User.Guid, item.ServerId);
-                                    if (temp != null)
+                                    var product = SettingProject.Service.GetProductCartByProductId(ApplicationSetting.User.Guid, item.ServerId);
+                                    if (product != null)
                                     {
                                         Device.BeginInvokeOnMainThread(() =>
                                         {
-                                            ApplicationSetting.GoToPage(new CardProductView(temp));
+                                            ApplicationSetting.GoToPage(new CardProductView(product));
                                         });
                                     }
                                 });
@@ -276,8 +276,8 @@ namespace WelmeTo.Pages
                     switch (e.PropertyName)
                     {
                         case "IsSelected":
-                            var temp = sender as ImageClass;
-                            if (temp != null && temp.IsSelected)
+                            var image = sender as ImageClass;
+                            if (image != null && image.IsSelected)
                             {
                                 opacityStack.Opacity = 0.5;
                                 selectImage.Source = "selected.png";

@@ -48,21 +48,20 @@ namespace WelmeTo.Pages
         /// </summary>
         public async void GetLoc()
         {
-            var locatorL = CrossGeolocator.Current;
+            var locator = CrossGeolocator.Current;
             // Asks for an accuracy of 50, with up to 10 seconds (10000 ms) to wait for a fix.
-            locatorL.DesiredAccuracy = 50;
-            Geolocator.Plugin.Abstractions.Position positionL;
+            locator.DesiredAccuracy = 50;
+            Geolocator.Plugin.Abstractions.Position position;
             try
             {
-                positionL = await locatorL.GetPositionAsync(timeoutMilliseconds: 10000);
+                position = await locator.GetPositionAsync(timeoutMilliseconds: 10000);
             }
             catch (System.Exception)
             {
                 SettingProject.CreateToast("Ошибка", "Не удалось определить местоположение", Toasts.Forms.Plugin.Abstractions.ToastNotificationType.Error);
                 return;
             }
-            var location = positionL;
-            _mainMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(location.Latitude, location.Longitude), Distance.FromMiles(0.3)));
+            _mainMap.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(position.Latitude, position.Longitude), Distance.FromMiles(0.3)));
         }
     }
 }

@@ -164,14 +164,14 @@ namespace WelmeTo.Pages
                             };
                             App.UserRepository.SaveItem(user);
 
-                            var temp = SettingProject.Service.GetFigures();
+                            var collection = SettingProject.Service.GetFigures();
 
                             // Local figures are cleared before the server list is written, so the
                             // store holds only this account's figures without duplicates. A failed
                             // fetch (already reported through ErrorEvent) leaves it empty.
                             App.FigureRepository.ClearItems();
 
-                            foreach (var item in (temp ?? new CollectionOfFigure()).CollectionFigure)
+                            foreach (var item in (collection ?? new CollectionOfFigure()).CollectionFigure)
                             {
                                 // Each server figure's ImageSource must be a UriImageSource.
                                 // Otherwise the as-cast yields null and reading Uri throws.

@@ -26,16 +26,16 @@ namespace WelmeTo.Pages
         /// uri must be a valid absolute URI, because new Uri throws on null or malformed input.
         /// isVatch is passed straight to the bottom panel.
         /// </summary>
-        public SelectedFotoPage(ImageSource imageS, string uri, string imageFilePath, int idPhoto, int m, bool isVatch) : base(true)
+        public SelectedFotoPage(ImageSource imageSource, string uri, string imageFilePath, int idPhoto, int mark, bool isVatch) : base(true)
         {
             UserInformation.SourceForPullOnWall = new System.Uri(uri);
 
             _imageFilePath = imageFilePath;
             // The id is kept as a decimal for AddNewFigure and cast back to int for local storage.
             // It came from an int, so no value is lost.
-            _photoId = Convert.ToDecimal(idPhoto);
-            _mark = m;
-            _imageSource = imageS;
+            _photoId = idPhoto;
+            _mark = mark;
+            _imageSource = imageSource;
             Rl.HeightRequest = SettingProject.Device.Display.Ydpi;
 
             _bottomActionBar = new BottomScrollAnimatePannel(isVatch);
@@ -257,10 +257,10 @@ namespace WelmeTo.Pages
                     VerticalOptions = LayoutOptions.StartAndExpand,
                 });
 
-                var enterButton = CreatorElements.CreateFillButton(item.Price.ToString());
-                enterButton.VerticalOptions = LayoutOptions.End;
-                stack.Children.Add(enterButton);
-                enterButton.Clicked += (e, f) =>
+                var priceButton = CreatorElements.CreateFillButton(item.Price.ToString());
+                priceButton.VerticalOptions = LayoutOptions.End;
+                stack.Children.Add(priceButton);
+                priceButton.Clicked += (e, f) =>
                 {
                     Product product = SettingProject.Service.GetProductCart(item.OfferId);
                     if (product != null)

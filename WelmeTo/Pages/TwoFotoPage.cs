@@ -192,13 +192,13 @@ namespace WelmeTo.Pages
                 Constraint.RelativeToParent(parent => parent.Width),
                 Constraint.RelativeToParent(parent => parent.Height));
 
-            var uai = new ActivityIndicatorYellow() { IsRunning = true };
-            var timeL = new TwoFotoPageWaitLabel() { Text = "... сек." };
-            var discriptionL = new TwoFotoPageWaitLabel()
+            var waitIndicator = new ActivityIndicatorYellow() { IsRunning = true };
+            var timeLabel = new TwoFotoPageWaitLabel() { Text = "... сек." };
+            var descriptionLabel = new TwoFotoPageWaitLabel()
             {
                 Text = "Пока за Вас голосуют, посмотрите образы других пользователей."
             };
-            var goControlL = new TwoFotoPageWaitLabel
+            var lookLabel = new TwoFotoPageWaitLabel
             {
                 Text = "Посмотреть",
                 IsUnderline = true,
@@ -215,10 +215,10 @@ namespace WelmeTo.Pages
                     }
                 }
             };
-            stack.Children.Add(uai);
-            stack.Children.Add(timeL);
-            stack.Children.Add(discriptionL);
-            stack.Children.Add(goControlL);
+            stack.Children.Add(waitIndicator);
+            stack.Children.Add(timeLabel);
+            stack.Children.Add(descriptionLabel);
+            stack.Children.Add(lookLabel);
 
             // A new identifier is generated for each send attempt, so a retry goes out with a
             // different one.
@@ -244,7 +244,7 @@ namespace WelmeTo.Pages
                     // background task.
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        timeL.Text = i + " сек.";
+                        timeLabel.Text = i + " сек.";
                     });
                     await Task.Delay(1000);
                 }

@@ -125,26 +125,26 @@ namespace WelmeTo.Pages
                             Spacing = Design.DefPadding*2
                         };
 
-                        var ildWait = new ActivityIndicatorYellow
+                        var waitIndicator = new ActivityIndicatorYellow
                         {
                             IsRunning = true
                         };
 
-                        var timeL = new TwoFotoPageWaitLabel
+                        var timeLabel = new TwoFotoPageWaitLabel
                                 {Text = "... сек."};
 
-                        var textL = new TwoFotoPageWaitLabel
+                        var textLabel = new TwoFotoPageWaitLabel
                         {
                             Text =
                                 "Пока за Вас голосуют, посмотрите образы других пользователей."
                         };
 
-                        var waitL = new TwoFotoPageWaitLabel
+                        var lookLabel = new TwoFotoPageWaitLabel
                         {
                             Text = "Посмотреть",
                             IsUnderline = true
                         };
-                        waitL.GestureRecognizers.Add(new TapGestureRecognizer
+                        lookLabel.GestureRecognizers.Add(new TapGestureRecognizer
                             {
                                 Command =
                                     new Command(
@@ -157,10 +157,10 @@ namespace WelmeTo.Pages
                                         })
                             });
 
-                        stack.Children.Add(ildWait);
-                        stack.Children.Add(timeL);
-                        stack.Children.Add(textL);
-                        stack.Children.Add(waitL);
+                        stack.Children.Add(waitIndicator);
+                        stack.Children.Add(timeLabel);
+                        stack.Children.Add(textLabel);
+                        stack.Children.Add(lookLabel);
 
                         MainGrid.Children.Add(stack, 0, 2, 1, 3);
 
@@ -199,7 +199,7 @@ namespace WelmeTo.Pages
                                         .BeginInvokeOnMainThread(
                                             () =>
                                             {
-                                                timeL.Text = i +
+                                                timeLabel.Text = i +
                                                              " сек.";
                                             });
                                     await Task.Delay(1000);

@@ -28,10 +28,10 @@ namespace WelmeTo.Pages
         private WayToStoreLabel _firstWay;
         private double _latitude;
         private double _longitude;
-        public WayToStorePage(Partner p)
+        public WayToStorePage(Partner partner)
             : base(true)
         {
-            _partner = p;
+            _partner = partner;
             Rl.Children.Add(new Image { Aspect = Aspect.AspectFill, Source = "adresses" },
                  Constraint.RelativeToParent(parent => 0),
                  Constraint.RelativeToParent(parent => 0),
@@ -310,9 +310,7 @@ namespace WelmeTo.Pages
             // Desired accuracy in metres; the 10000 below is the timeout in milliseconds for the
             // position request.
             locator.DesiredAccuracy = 50;
-            var position = await locator.GetPositionAsync(10000);
-
-            return position;
+            return await locator.GetPositionAsync(10000);
         }
         public void FindWay()
         {

@@ -90,8 +90,8 @@ namespace WelmeTo.ViewModels
                         {
                             // DisplayAlert returns true for the first button (gallery) and false
                             // for the second (camera).
-                            bool isNewEstimateImage = await _view.DisplayAlert("Look&Like", "Как добавить образ?", "Из галерии", "Сделать фото");
-                            if (!isNewEstimateImage)
+                            bool fromGallery = await _view.DisplayAlert("Look&Like", "Как добавить образ?", "Из галерии", "Сделать фото");
+                            if (!fromGallery)
                             {
                                 CameraMediaStorageOptions options = new CameraMediaStorageOptions
                                 {
@@ -118,7 +118,7 @@ namespace WelmeTo.ViewModels
                                 {
                                         Device.BeginInvokeOnMainThread(() =>
                                        {
-                                           // Unlike the camera path, a fresh stream is opened each
+                                           // As on the camera path, a fresh stream is opened each
                                            // time the image loads.
                                            FirstImageSource = ImageSource.FromStream(() => photo.GetStream());
                                            FirstImagePath = photo.Path;
@@ -148,8 +148,8 @@ namespace WelmeTo.ViewModels
                     {
                         if(_view != null)
                         {
-                            bool isNewEstimateImage = await _view.DisplayAlert("Look&Like", "Как добавить образ?", "Из галерии", "Сделать фото");
-                            if(!isNewEstimateImage)
+                            bool fromGallery = await _view.DisplayAlert("Look&Like", "Как добавить образ?", "Из галерии", "Сделать фото");
+                            if(!fromGallery)
                             {
                                 CameraMediaStorageOptions options = new CameraMediaStorageOptions
                                 {
